@@ -1,0 +1,14 @@
+using ViewModel.Base;
+
+namespace DraroVel
+{
+    /// <summary>
+    /// Attached property holding an int; all behaviour comes from BaseAttachedProperty.
+    /// </summary>
+    public class SizeDirectionBorderProperty : BaseAttachedProperty<SizeDirectionBorderProperty, int>
+    {
+        public SizeDirectionBorderProperty()
+        {
+        }
+    }
+}
