@@ -20,11 +20,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
-using DraroVel.Views;
+using YiTranslate.Views;
 using Button = System.Windows.Controls.Button;
 using Clipboard = System.Windows.Clipboard;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// App.xaml 的交互逻辑
@@ -134,8 +134,8 @@ namespace DraroVel
                 settingLoad.SettingLoading();
 
                 UrlList = await WebServices.GetBusinessUrlAsync(getBusinessModel);
-                SettingLoadModel.Language = DraroVel.SettingLoad.SearchLanguageToCombox(SettingLoadModel.Language);
-                SettingLoadModel.ComboxLanguage = DraroVel.SettingLoad.SearchLanguageToCombox(SettingLoadModel.Language);
+                SettingLoadModel.Language = SettingLoad.SearchLanguageToCombox(SettingLoadModel.Language);
+                SettingLoadModel.ComboxLanguage = SettingLoad.SearchLanguageToCombox(SettingLoadModel.Language);
                 await settingLoad.GetUrlLoadingAsync();
 
                 // **读取 log4net.config**
@@ -426,7 +426,7 @@ namespace DraroVel
                 {
                     Current.Dispatcher.Invoke(() =>
                     {
-                        var win = new DraroVel.Views.ErrorView(msg);
+                        var win = new YiTranslate.Views.ErrorView(msg);
                         win.ShowDialog();
                     });
                 }

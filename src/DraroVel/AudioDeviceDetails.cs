@@ -1,6 +1,6 @@
 using NAudio.CoreAudioApi;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// Plain data holder; its values do not follow later changes to the device.

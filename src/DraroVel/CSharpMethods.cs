@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// Exposed to script through COM, so public member names and signatures are what the page

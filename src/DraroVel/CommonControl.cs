@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 
-namespace DraroVel
+namespace YiTranslate
 {
     public class CommonControl
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 声音文件Model

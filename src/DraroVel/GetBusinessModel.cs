@@ -1,4 +1,4 @@
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 丰富语种和项目接口返回Json参数

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace DraroVel
+namespace YiTranslate
 {
     public class NotifyBase : INotifyPropertyChanged
     {

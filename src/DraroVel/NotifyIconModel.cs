@@ -1,4 +1,4 @@
-namespace DraroVel
+namespace YiTranslate
 {
     // 表示用于在通知图标上显示文本的模型
     internal class NotifyIconModel : NotifyBase

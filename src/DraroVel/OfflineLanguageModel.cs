@@ -1,4 +1,4 @@
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 获取全部支持的语种的返回结果Json

@@ -1,4 +1,4 @@
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 获取语音识别支持的语言的返回结果Json

@@ -1,4 +1,4 @@
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 离线语音合成使用的Json数据结构

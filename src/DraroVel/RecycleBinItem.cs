@@ -1,6 +1,6 @@
 using System;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 回收站对象

@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 从SettingLoad里拆分成数据结构类

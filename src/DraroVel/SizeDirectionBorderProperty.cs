@@ -1,6 +1,6 @@
 using ViewModel.Base;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// Attached property holding an int; all behaviour comes from BaseAttachedProperty.

@@ -1,4 +1,4 @@
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 卡片界面中选择的语言都对应在讯飞和微软接口上的代码

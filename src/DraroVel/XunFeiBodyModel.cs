@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace DraroVel
+namespace YiTranslate
 {
     /// <summary>
     /// 讯飞接口Json公用参数
