@@ -228,8 +228,8 @@ namespace YiTranslate
                     throw new FileNotFoundException($"字典文件不存在: {config.keys}");
                 }
 
-                engine = new PaddleOCREngine(config, OCRParameter);
                 OCRParameter = new OCRParameter();
+                engine = new PaddleOCREngine(config, OCRParameter);
                 ocrResult = new OCRResult();
             }
             catch (Exception ex)

@@ -42,8 +42,8 @@ namespace YiTranslate
             SettingLoad.SettingSave();
             JObject result = await webServices.GetUsetInfoAsync();
             JObject userInfo = result;
-            // A response without data or data.userId throws here, before any UI is touched.
-            SettingLoadModel.UserId = userInfo["data"]["userId"].ToString();
+            // A response without data or data.user_id throws here, before any UI is touched.
+            SettingLoadModel.UserId = userInfo["data"]["user_id"].ToString();
             // The text boxes and window belong to the UI thread, so the updates go through the
             // dispatcher.
             await Application.Current.Dispatcher.BeginInvoke(new Action(() =>

@@ -763,14 +763,14 @@ namespace YiTranslate
                         if (text.Length == 3)
                         {
                             SubtitleView.subtitleDisplay.translationText1.AppendText(text[2]);
-                            SubtitleView.subtitleDisplay.translationText1.Select(SubtitleView.subtitleDisplay.originalText.Text.Length, 0);
+                            SubtitleView.subtitleDisplay.translationText1.Select(SubtitleView.subtitleDisplay.translationText1.Text.Length, 0);
                             SubtitleView.subtitleDisplay.translationText1.ScrollToEnd();
                         }
                         SubtitleView.subtitleDisplay.originalText.AppendText(text[0]);
                         SubtitleView.subtitleDisplay.originalText.Select(SubtitleView.subtitleDisplay.originalText.Text.Length, 0);
                         SubtitleView.subtitleDisplay.originalText.ScrollToEnd();
                         SubtitleView.subtitleDisplay.translationText.AppendText(text[1]);
-                        SubtitleView.subtitleDisplay.translationText.Select(SubtitleView.subtitleDisplay.originalText.Text.Length, 0);
+                        SubtitleView.subtitleDisplay.translationText.Select(SubtitleView.subtitleDisplay.translationText.Text.Length, 0);
                         SubtitleView.subtitleDisplay.translationText.ScrollToEnd();
                     }
 

@@ -332,6 +332,7 @@ namespace YiTranslate.Views
             DialogView dialogView = new DialogView($"{Application.Current.TryFindResource("sure_delete") as string}:{fileItem.Name}\"?");
             dialogView.Owner = App.mainWindow;
             dialogView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            if (dialogView.ShowDialog() != true) return;
 
             if (Directory.Exists(fileItem.FullPath) || File.Exists(fileItem.FullPath))
             {
@@ -570,11 +571,11 @@ namespace YiTranslate.Views
 
             if (!expand)
             {
-                // The list is hidden only when the collapse animation finishes, so it stays
+                // The list is collapsed only when the collapse animation finishes, so it stays
                 // visible while it shrinks.
                 animation.Completed += (s, args) =>
                 {
-                    listView.Visibility = Visibility.Hidden;
+                    listView.Visibility = Visibility.Collapsed;
                 };
             }
             listView.Visibility = expand ? Visibility.Visible : listView.Visibility;

@@ -15,7 +15,7 @@ namespace YiTranslate.Views
         }
 
         /// <summary>
-        /// Swaps the button for the progress bar; nothing here changes the progress value.
+        /// Swaps the button for the progress bar, which the download command fills.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
