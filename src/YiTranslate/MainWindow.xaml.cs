@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using HandyControl.Tools.Extension;
 using Newtonsoft.Json.Linq;
 using YiTranslate.Views;
 
@@ -679,7 +678,7 @@ public partial class MainWindow : Window
 
     #endregion
 
-    private void OpenSetView_Click(object sender, EventArgs e)
+    internal void OpenSetView_Click(object sender, EventArgs e)
     {
         if (setView == null)
         {
@@ -694,7 +693,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private void CloseMenuItem_Click(object sender, EventArgs e)
+    internal void CloseMenuItem_Click(object sender, EventArgs e)
     {
         // Settings are saved before shutdown so the last device code and options persist.
         App.touchSocket.CloseAsync();
@@ -702,13 +701,13 @@ public partial class MainWindow : Window
         Application.Current.Shutdown();
     }
 
-    private void Normal_Click(object sender, EventArgs e)
+    internal void Normal_Click(object sender, EventArgs e)
     {
         this.Visibility = Visibility.Visible;
         Activate();
     }
 
-    private void notifyIcon_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
+    internal void notifyIcon_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
     {
         if (e.Button == System.Windows.Forms.MouseButtons.Left)
         {
@@ -726,7 +725,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private void CopyBtn_Click(object sender, RoutedEventArgs e)
+    internal void CopyBtn_Click(object sender, RoutedEventArgs e)
     {
         // Clipboard.SetText throws on an empty string, so an empty transcript is never copied.
         if (officeView.voiceInput.Text.Length > 0)
@@ -735,7 +734,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private void CheckBox_Click(object sender, RoutedEventArgs e)
+    internal void CheckBox_Click(object sender, RoutedEventArgs e)
     {
         TouchSocket.AutoInput = officeView.AutoInputCheck.IsChecked.Value;
     }
@@ -748,7 +747,7 @@ public partial class MainWindow : Window
         connView.connBtn.Content = Application.Current.TryFindResource("conn") as string;
     }
 
-    private void FunctionRtn_Checked(object sender, RoutedEventArgs e)
+    internal void FunctionRtn_Checked(object sender, RoutedEventArgs e)
     {
         if (((RadioButton)sender).IsChecked == true && sender == officeView.FunctionRtn)
         {

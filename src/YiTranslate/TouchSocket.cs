@@ -16,7 +16,6 @@ using TouchSocket.Http;
 using TouchSocket.Http.WebSockets;
 using TouchSocket.Sockets;
 using YiTranslate.Views;
-using ConsoleOutPut;
 
 namespace YiTranslate
 {
@@ -193,7 +192,7 @@ namespace YiTranslate
                     Console.WriteLine("错误：WebSocket客户端未初始化或未连接");
                     return;
                 }
-                string appName = App.AppNameType;
+                string appName = App.AppNameType.ToString();
                 var data = new Data()
                 {
                     device = "computer",

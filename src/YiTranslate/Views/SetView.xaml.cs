@@ -1,5 +1,4 @@
 using HandyControl.Data;
-using HandyControl.Tools.Extension;
 using log4net.Appender;
 using System;
 using System.Windows;

@@ -1,8 +1,6 @@
 using HandyControl.Controls;
 using HandyControl.Data;
-using HandyControl.Tools.Extension;
 using log4net.Plugin;
-using SocketServerLibrary.Protocol;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -24,24 +22,15 @@ using System.Windows.Media.Imaging;
 using Timer = System.Timers.Timer;
 using Window = System.Windows.Window;
 using System.Windows.Documents;
-using YTranslateAI;
-using YTranslateAI.RecognizerThreads;
-using YTranslateAI.AudioConvert;
-using YTranslateAI.Subtitles;
-using YTranslateAI.Utils;
 using YTranslateAI.Views;
-using YTranslateAI.KeywordSpotters;
 using Clipboard = System.Windows.Forms.Clipboard;
 using MessageBox = System.Windows.MessageBox;
-using Keyboard = YiTranslateModel.Shortcuts.Keyboard;
 using Application = System.Windows.Application;
 using DataObject = System.Windows.DataObject;
-using ClipboardHelper = YTranslateAI.Utils.ClipboardHelper;
 using Key = System.Windows.Input.Key;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
 using Path = System.IO.Path;
-using ShortcutsMgt = YiTranslateModel.Shortcuts.ShortcutsMgt;
 using ButtonBase = System.Windows.Controls.Primitives.ButtonBase;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using MenuItem = System.Windows.Controls.MenuItem;
@@ -49,7 +38,6 @@ using System.Text.Json;
 using System.Runtime.Versioning;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using YiTranslate.ClassModel;
 namespace YiTranslate.Views
 {
     public partial class TransferView
