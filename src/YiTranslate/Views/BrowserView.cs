@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace YTranslateAI.Views
+{
+    /// <summary>
+    /// The plain window TransferView opens for its translate button.
+    /// </summary>
+    public class BrowserView : Window
+    {
+    }
+}
