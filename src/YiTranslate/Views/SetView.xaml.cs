@@ -34,7 +34,7 @@ namespace YiTranslate.Views
         /// Identifier passed with a hotkey registration; it must stay unique among hotkeys
         /// registered on the same window handle.
         /// </summary>
-        private const int HotkeyId = 9000;
+        internal const int HotkeyId = 9000;
 
         private Point _pressedPosition;
         private bool _isDragMoved;
