@@ -422,7 +422,7 @@ namespace YiTranslate
         {
             string html = string.Empty;
             string r = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/member/sign";
-            PhoneNumLoginModel loginModel = new PhoneNumLoginModel();
+            LoginWebModel loginModel = new LoginWebModel();
             loginModel.account = phoneNum;
             loginModel.password = "";
             loginModel.code = code;
