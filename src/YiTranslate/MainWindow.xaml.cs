@@ -728,9 +728,9 @@ public partial class MainWindow : Window
     internal void CopyBtn_Click(object sender, RoutedEventArgs e)
     {
         // Clipboard.SetText throws on an empty string, so an empty transcript is never copied.
-        if (officeView.voiceInput.Text.Length > 0)
+        if (officeView.voiceInput.MainTextBox.Text.Length > 0)
         {
-            System.Windows.Forms.Clipboard.SetText(officeView.voiceInput.Text);
+            System.Windows.Forms.Clipboard.SetText(officeView.voiceInput.MainTextBox.Text);
         }
     }
 
