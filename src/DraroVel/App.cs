@@ -845,12 +845,12 @@ namespace YiTranslate
 
             if (App.AppNameType == 0)
             {
-                downloadUrl = "https://downloads.example/app/ChatTranslate.msi";
+                downloadUrl = (System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://downloads.example/app") + "/ChatTranslate.msi";
                 downloadPath = "ChatTranslate.msi";
             }
             else
             {
-                downloadUrl = "https://downloads.example/app/WorldFreetalk.msi";
+                downloadUrl = (System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://downloads.example/app") + "/WorldFreetalk.msi";
                 downloadPath = "WorldFreetalk.msi";
             }
 
@@ -887,7 +887,7 @@ namespace YiTranslate
 
         private async void UpdateText()
         {
-            string url = "https://downloads.example/app/AppAutoUpdater.xml";
+            string url = (System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://downloads.example/app") + "/AppAutoUpdater.xml";
             using (HttpClient client = new HttpClient())
             {
                 try
@@ -943,7 +943,7 @@ namespace YiTranslate
     {
         public async void Update()
         {
-            string url = "https://downloads.example/app/AppAutoUpdater.xml";
+            string url = (System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://downloads.example/app") + "/AppAutoUpdater.xml";
             using (HttpClient client = new HttpClient())
             {
                 try

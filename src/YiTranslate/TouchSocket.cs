@@ -73,7 +73,7 @@ namespace YiTranslate
                 ReceivedMessage();
                 client.Closed += OnClientClosed;
                 await client.SetupAsync(new TouchSocketConfig()//载入配置     
-                    .SetRemoteIPHost("ws://chat.subtitle-relay.example/wss") //设置连接地址和端口
+                    .SetRemoteIPHost(System.Configuration.ConfigurationManager.AppSettings["RelayUrl"] ?? "ws://chat.subtitle-relay.example/wss") //设置连接地址和端口
                     .ConfigureContainer(a =>//容器的配置顺序应该在最前面
                     {
                        a.AddConsoleLogger();//添加一个控制台日志注入（注意：在maui中控制台日志不可用）

@@ -101,11 +101,14 @@ namespace YiTranslate
             }
         }
 
+        // App.config ApiCnUrl / ApiGlobalUrl override the vendor's API hosts.
+        private static string ApiBase(bool cn) => System.Configuration.ConfigurationManager.AppSettings[cn ? "ApiCnUrl" : "ApiGlobalUrl"] ?? (cn ? "https://api-cn.example" : "https://api-global.example");
+
         private static (string PrimaryURL, string FallbackURL) GetApiEndpoints()
         {
             var tool = new Tool();
-            string host1 = "api-cn.example";
-            string host2 = "api-global.example";
+            string host1 = new Uri(ApiBase(true)).Host;
+            string host2 = new Uri(ApiBase(false)).Host;
             string fastHost = "";
 
             int ipCount = 4;
@@ -118,7 +121,7 @@ namespace YiTranslate
             {
                 double diff = Math.Abs(res1.AvgTime - res2.AvgTime);
                 fastHost = res1.AvgTime < res2.AvgTime ? host1 : host2;
-                if (fastHost == "api-cn.example")
+                if (fastHost == host1)
                 {
                     SettingLoadModel.Area = "CN";
                 }
@@ -130,18 +133,18 @@ namespace YiTranslate
 
 
 
-            if (fastHost == "api-cn.example")
+            if (fastHost == host1)
             {
                 return (
-                    PrimaryURL: "https://api-cn.example/api/base/config",
-                    FallbackURL: "https://api-global.example/api/base/config"
+                    PrimaryURL: ApiBase(true) + "/api/base/config",
+                    FallbackURL: ApiBase(false) + "/api/base/config"
                 );
             }
             else
             {
                 return (
-                   PrimaryURL: "https://api-global.example/api/base/config",
-                    FallbackURL: "https://api-cn.example/api/base/config"
+                   PrimaryURL: ApiBase(false) + "/api/base/config",
+                    FallbackURL: ApiBase(true) + "/api/base/config"
                 );
             }
 
@@ -310,11 +313,11 @@ namespace YiTranslate
             headers.Add("env", "ios/COM.SYSATIX.TRANSLATOR/1.1.1");
             if(SettingLoadModel.Area=="CN")
             {
-                url = "https://api-cn.example";
+                url = ApiBase(true);
             }
             else
             {
-                url= "https://api-global.example";
+                url= ApiBase(false);
             }
             string html = await HttpHelper.Http_GetAsync(url+ "/ist/app/scan-login/created-code?sourceCode=fdkner",
                                                    headers, "Text/html;charset=UTF-8");
@@ -339,11 +342,11 @@ namespace YiTranslate
             headers.Add("env", "ios/COM.SYSATIX.TRANSLATOR/1.1.1");
             if (SettingLoadModel.Area == "CN")
             {
-                url = "https://api-cn.example";
+                url = ApiBase(true);
             }
             else
             {
-                url = "https://api-global.example";
+                url = ApiBase(false);
             }
             string html = await HttpHelper.DoHttpPostAsync(url + "/ist/app/scan-login/login-action",
                                                    jsonstr, headers);
@@ -590,11 +593,11 @@ namespace YiTranslate
             {
                 if (SettingLoadModel.Area == "CN")
                 {
-                    url = "https://api-cn.example";
+                    url = ApiBase(true);
                 }
                 else
                 {
-                    url = "https://api-global.example";
+                    url = ApiBase(false);
                 }
                 string html = await HttpHelper.Http_GetAsync(url + "/ist/app/resource/qrcode/down-code",
                                                                               "Text/html;charset=UTF-8");
