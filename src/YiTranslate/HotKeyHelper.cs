@@ -119,6 +119,8 @@ namespace YiTranslate
             }
             if (crop == null)
                 return;
+            App.mainWindow.screenshotView.Img.Source = crop;
+            App.mainWindow.ocrRadBtn.IsChecked = true;
             await App.mainWindow.screenshotView.ToOcr(crop);
             await App.mainWindow.screenshotView.ToTranAsync();
         }
