@@ -144,6 +144,7 @@ namespace YiTranslate
 
                 //语言参数
                 SettingLoadModel.LangParams = await webServices.GetLangParamAsync(SettingLoadModel.Language);
+                SettingLoadModel.InterfaceContent = await webServices.SelectErrValueAsync(SettingLoadModel.Language);
 
                 Console.WriteLine("应用程序启动");
 

@@ -704,23 +704,23 @@ public partial class MainWindow : Window
     internal void Normal_Click(object sender, EventArgs e)
     {
         this.Visibility = Visibility.Visible;
-        Activate();
+        RestoreWindow();
     }
 
     internal void notifyIcon_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
     {
         if (e.Button == System.Windows.Forms.MouseButtons.Left)
         {
-            // A left double-click on the tray icon toggles between hidden and visible, and the
-            // window is activated when it is shown.
-            if (this.Visibility == Visibility.Visible)
+            // A left double-click on the tray icon toggles between hidden and shown; a closed window
+            // (moved off screen and out of the taskbar) is brought back and activated.
+            if (this.Visibility == Visibility.Visible && this.ShowInTaskbar)
             {
                 this.Visibility = Visibility.Hidden;
             }
             else
             {
                 this.Visibility = Visibility.Visible;
-                Activate();
+                RestoreWindow();
             }
         }
     }
