@@ -15,6 +15,9 @@ namespace YiTranslate
     {
         internal static readonly HttpClient Client = new HttpClient();
 
+        /// <summary>Uploads of long recordings are not cut off by the default 100 s timeout.</summary>
+        private static readonly HttpClient UploadClient = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+
         public static Task<string> DoHttpPostAsync(string url, string jsonBody)
         {
             return DoHttpPostAsync(url, jsonBody, null);
@@ -68,7 +71,7 @@ namespace YiTranslate
                     if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value.ToString()))
                         request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value.ToString());
                 }
-                string body = await SendAsync(request);
+                string body = await SendAsync(request, UploadClient);
                 return string.IsNullOrEmpty(body) ? "{}" : body;
             }
         }
@@ -84,10 +87,10 @@ namespace YiTranslate
             return request;
         }
 
-        private static async Task<string> SendAsync(HttpRequestMessage request)
+        private static async Task<string> SendAsync(HttpRequestMessage request, HttpClient client = null)
         {
             using (request)
-            using (HttpResponseMessage response = await Client.SendAsync(request).ConfigureAwait(false))
+            using (HttpResponseMessage response = await (client ?? Client).SendAsync(request).ConfigureAwait(false))
             {
                 return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             }

@@ -68,7 +68,7 @@ namespace YiTranslate.Tests
             var tool = new Tool();
             tool.AudioStringToWord("第一行\n第二行", audio);
             // RecordView reads <folder>/<name>.docx
-            Assert.Equal("第一行\n第二行", tool.ReadDocxContent(Path.Combine(folder, "会议 1.docx")));
+            Assert.Equal("第一行" + Environment.NewLine + "第二行", tool.ReadDocxContent(Path.Combine(folder, "会议 1.docx")));
             Assert.Equal("", tool.ReadDocxContent(Path.Combine(folder, "missing.docx")));
         }
 

@@ -333,6 +333,9 @@ namespace YiTranslate.Views
             dialogView.Owner = App.mainWindow;
             dialogView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             if (dialogView.ShowDialog() != true) return;
+            // Windows refuses to move a file the player still holds open
+            StopAudio();
+            StopAndCleanupAudio();
 
             if (Directory.Exists(fileItem.FullPath) || File.Exists(fileItem.FullPath))
             {
@@ -1494,6 +1497,7 @@ namespace YiTranslate.Views
             App.mainWindow.loginView.CodeTextBlk.Clear();
             App.mainWindow.loginView.StopCountdown();
             App.mainWindow.loginView.Visibility = Visibility.Visible;
+            App.audioView?.Hide();
         }
 
         private void LessenBtn_Click(object sender, RoutedEventArgs e)
@@ -1848,6 +1852,7 @@ namespace YiTranslate.Views
                 ErrorView errorView = new ErrorView(Application.Current.TryFindResource("transfer_fail") as string);
                 errorView.Owner = Application.Current.MainWindow;
                 errorView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                errorView.ShowDialog();
             }
             finally
             {
@@ -1936,6 +1941,8 @@ namespace YiTranslate.Views
                         // new name.
                         currentSelectedItem.FullPath = Path.Combine(_myFilePath, newFileName);
                         FileListView.Items.Refresh();
+                        // ReloadData reselects the same index, so SelectionChanged does not set the new paths
+                        UpdateContentPanel(currentSelectedItem);
                     }
 
                     _originalText = newFileName;
@@ -1969,6 +1976,9 @@ namespace YiTranslate.Views
             try
             {
                 Console.WriteLine($"编辑按钮点击，文件路径: {_selectedAudioFilePath}");
+                // Windows refuses to move a file the player still holds open
+                StopAudio();
+                StopAndCleanupAudio();
 
                 // The files are renamed first, while the old folder path is still valid. Only
                 // after that is the folder itself renamed.

@@ -212,6 +212,9 @@ namespace YiTranslate.Views
         {
             // 对选择框赋值
             transferType = 0;
+            // 在线转写不需要下载离线包
+            DownloadStkPanel.Visibility = Visibility.Collapsed;
+            MainBorder.Height = 460;
             // 预加载在线语言列表
             if (onlineLanguageList.Count == 0)
             {
