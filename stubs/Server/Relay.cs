@@ -1,4 +1,4 @@
-// A stand-in for the vendor's WebSocket relay (SERVER.md section 2): rooms joined by broadcast.join;
+// A stand-in for the vendor's WebSocket relay (contract: the program's TouchSocket.cs): rooms joined by broadcast.join;
 // each broadcast.send goes to the room's other members in the envelope the client checks.
 using System.Collections.Concurrent;
 using System.Net.WebSockets;

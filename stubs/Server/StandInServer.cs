@@ -1,6 +1,7 @@
-// A stand-in for the vendor's HTTP API and download host (contract: shared/reference/SERVER.md).
+// A stand-in for the vendor's HTTP API and download host, answering the program's calls in WebServices.
 // State lives in memory. Sign-in, translation and transcription answer from the request; billing
-// answers unpaid unless a test sets it through /test/*.
+// answers unpaid unless a test sets it through /test/*. files/ holds the stand-in pages (the meeting
+// page at /, the phone at /phone.html) and the update files.
 using System.Collections.Concurrent;
 using System.Text.Encodings.Web;
 using System.Text.Json.Nodes;
@@ -107,7 +108,7 @@ public static class StandInServer
         var app = builder.Build();
         string packKey = app.Configuration["PackKey"] ?? "<model-file-key>";
 
-        var qrCodes = new ConcurrentDictionary<string, string>();  // qrCode -> accessToken once scanned ("" before)
+        var qrCodes = new ConcurrentDictionary<string, (string AccessToken, DateTime Created)>();  // accessToken "" until scanned
         var accessTokens = new ConcurrentDictionary<string, string>();  // accessToken -> account
         var smsCodes = new ConcurrentDictionary<string, string>();  // account -> last code sent
         var tokens = new ConcurrentDictionary<string, string>();  // token -> account
@@ -115,6 +116,7 @@ public static class StandInServer
         var tasks = new ConcurrentDictionary<string, (JsonNode File, long Received)>();  // task_uuid -> prepared file
         var bought = new ConcurrentDictionary<string, bool>();  // marks set bought by a test
         int points = 0;
+        var pointsLock = new object();
 
         string Base(HttpRequest r) => $"{r.Scheme}://{r.Host}";
         IResult Ok(object data) => Results.Json(new { errCode = 0, data });
@@ -129,11 +131,9 @@ public static class StandInServer
 
         app.UseWebSockets();
         app.Map("/wss", new Relay().Handle);
-        app.UseStaticFiles(new StaticFileOptions
-        {
-            FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "files")),
-            ServeUnknownFileTypes = true
-        });
+        var files = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "files"));
+        app.UseDefaultFiles(new DefaultFilesOptions { FileProvider = files });
+        app.UseStaticFiles(new StaticFileOptions { FileProvider = files, ServeUnknownFileTypes = true });
 
         // Base config (errCode 1 is success here): every symbol gets this server's own base.
         app.MapPost("/api/base/config", (HttpRequest r) => Results.Json(new { errCode = 1, data = new { type = "list", uri = new[] { Base(r) } } }));
@@ -144,17 +144,20 @@ public static class StandInServer
         });
         app.MapPost("/selectLangParam", () => Results.Json(new { errCode = 1, data = LangParams.Select(l => new { name = l[0], nameMark = l[1] }) }));
 
-        // QR login: a code stays NEW until /test/scan marks it scanned, then login-action answers OK.
+        // QR login: a code stays NEW until /test/scan marks it scanned, then login-action answers OK;
+        // after two minutes it is INVALID.
         app.MapGet("/ist/app/scan-login/created-code", () =>
         {
             string qrCode = Guid.NewGuid().ToString("N");
-            qrCodes[qrCode] = "";
+            qrCodes[qrCode] = ("", DateTime.UtcNow);
             return Ok(new { qrCode, codeImage = Convert.ToBase64String(PngByteQRCodeHelper.GetQRCode(qrCode, QRCodeGenerator.ECCLevel.M, 5)) });
         });
         app.MapPost("/ist/app/scan-login/login-action", async (HttpRequest r) =>
         {
             string qrCode = (await Body(r))?["qrCode"]?.ToString() ?? "";
-            if (!qrCodes.TryGetValue(qrCode, out string accessToken)) return Ok(new { qrCodeState = "INVALID" });
+            if (!qrCodes.TryGetValue(qrCode, out var code) || DateTime.UtcNow - code.Created > TimeSpan.FromMinutes(2))
+                return Ok(new { qrCodeState = "INVALID" });
+            string accessToken = code.AccessToken;
             return accessToken == "" ? Ok(new { qrCodeState = "NEW" }) : Ok(new { qrCodeState = "OK", appLoginVo = new { accessToken } });
         });
 
@@ -178,24 +181,31 @@ public static class StandInServer
         {
             if (!tokens.TryGetValue(r.Headers["X-2FA-Code"].ToString(), out string account)) return Fail(401, "not signed in");
             int id = users[account];
-            return Ok(new { user_id = id, userId = id, nickname = account, points, available_surplus_minute = points });
+            return Ok(new { user_id = id, nickname = account, points, available_surplus_minute = points / 10 });
         });
         app.MapGet("/recording/member/language", () =>
             Ok(new { list = OfflineLangs.Select(l => new { mark = l[0], offlineLangName = l[1], buyState = bought.ContainsKey(l[0]) }) }));
         app.MapGet("/recording/lang/list", () => Ok(OfflineLangs.Select((l, i) => new { lang_id = i + 1, locale_name = l[1] })));
 
-        // Online transcription: prepare hands out an upload URL per file; the transcript describes the upload.
+        // Online transcription: prepare charges 10 points per started minute of each file and hands out
+        // an upload URL per file; the transcript describes the upload.
         app.MapPost("/recording/file/upload/prepare", async (HttpRequest r) =>
         {
-            var files = (await Body(r))?.AsArray() ?? [];
-            return Ok(files.Select(f =>
+            var wavs = (await Body(r))?.AsArray() ?? [];
+            int cost = wavs.Sum(f => (((int?)f?["file_duration"] ?? 0) + 59) / 60 * 10);
+            lock (pointsLock)
+            {
+                if (points < cost) return Fail(402, "not enough points");
+                points -= cost;
+            }
+            return Ok(wavs.Select(f =>
             {
                 string uuid = Guid.NewGuid().ToString("N");
                 tasks[uuid] = (f.DeepClone(), -1);
                 return new { url = Base(r) + "/upload/" + uuid, headers = new Dictionary<string, string> { ["x-task-uuid"] = uuid }, task_uuid = uuid };
             }).ToList());
         });
-        app.MapMethods("/upload/{uuid}", ["PUT", "POST"], async (string uuid, HttpRequest r) =>
+        app.MapPut("/upload/{uuid}", async (string uuid, HttpRequest r) =>
         {
             if (!tasks.TryGetValue(uuid, out var t)) return Fail(404, "no such task");
             var bytes = new MemoryStream();
@@ -225,13 +235,13 @@ public static class StandInServer
             if (!qrCodes.ContainsKey(qrCode)) return Fail(404, "no such code");
             string accessToken = Guid.NewGuid().ToString("N");
             accessTokens[accessToken] = "qr" + qrCode[..8];
-            qrCodes[qrCode] = accessToken;
+            qrCodes[qrCode] = (accessToken, qrCodes[qrCode].Created);
             return Ok(new { accessToken });
         });
         app.MapPost("/test/buy", (HttpRequest r) =>
         {
             if (!string.IsNullOrEmpty(r.Query["mark"])) bought[r.Query["mark"]] = true;
-            if (int.TryParse(r.Query["points"], out int p)) points = p;
+            if (int.TryParse(r.Query["points"], out int p)) lock (pointsLock) points = p;
             return Ok(new { });
         });
         app.MapGet("/test/sms", (string account) => smsCodes.TryGetValue(account, out string code) ? Ok(new { code }) : Fail(404, "no code sent"));

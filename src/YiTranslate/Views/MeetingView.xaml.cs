@@ -26,6 +26,13 @@ namespace YiTranslate.Views
             {
                 await webView.EnsureCoreWebView2Async();
                 webView.CoreWebView2.AddHostObjectToScript("csharp", new CSharpMethods());
+                // A message posted just before a reload lands in the page being unloaded, so every
+                // newly loaded page is told the sign-in state again.
+                webView.CoreWebView2.NavigationCompleted += (sender, e) =>
+                {
+                    if (App.IfLogin)
+                        NotifyJavaScriptToLogin(App.LoginToken);
+                };
                 webView.Source = new Uri(ConfigurationManager.AppSettings["MeetUrl"]);
             }
             catch (Exception exception)
