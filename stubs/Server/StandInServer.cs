@@ -232,10 +232,10 @@ public static class StandInServer
         // Test-only switches.
         app.MapPost("/test/scan", (string qrCode) =>
         {
-            if (!qrCodes.ContainsKey(qrCode)) return Fail(404, "no such code");
+            if (!qrCodes.TryGetValue(qrCode, out var code)) return Fail(404, "no such code");
             string accessToken = Guid.NewGuid().ToString("N");
             accessTokens[accessToken] = "qr" + qrCode[..8];
-            qrCodes[qrCode] = (accessToken, qrCodes[qrCode].Created);
+            qrCodes[qrCode] = code with { AccessToken = accessToken };
             return Ok(new { accessToken });
         });
         app.MapPost("/test/buy", (HttpRequest r) =>
