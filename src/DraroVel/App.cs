@@ -33,7 +33,7 @@ namespace YiTranslate
     public partial class App : Application
     {
         /// <summary>
-        /// 全局标识，1：YIT 2：WFT
+        /// 全局标识，0：YIT，其他：WFT
         /// </summary>
         public static int AppNameType = 1;
         /// <summary>
@@ -125,7 +125,6 @@ namespace YiTranslate
             TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
 
             #endregion
-            base.OnStartup(e);
             //获取可用Url
             try
             {
@@ -426,7 +425,8 @@ namespace YiTranslate
 
                 if (canShow)
                 {
-                    Current.Dispatcher.Invoke(() =>
+                    // Raised on the finalizer thread: the dialog is queued, not waited for.
+                    Current.Dispatcher.BeginInvoke(() =>
                     {
                         var win = new YiTranslate.Views.ErrorView(msg);
                         win.ShowDialog();
@@ -458,7 +458,7 @@ namespace YiTranslate
             var processes = Process.GetProcessesByName(currentProcess.ProcessName);
             foreach (var process in processes)
             {
-                if (process.Id != currentProcess.Id && Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == currentProcess.MainModule.FileName)
+                if (process.Id != currentProcess.Id && Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                 {
                     return process;
                 }
@@ -720,8 +720,8 @@ namespace YiTranslate
                     {
                         Console.WriteLine("WebSocket连接成功");
                         status = "1";
-                        // 监听消息（循环接收）
-                        await Receive(receiveDelegate, clientWebSocket);
+                        // 监听消息（循环接收）; the loop runs until the socket closes, so it is not awaited
+                        _ = Receive(receiveDelegate, clientWebSocket);
 
                         await SendDataToServer(send, clientWebSocket);
                     }

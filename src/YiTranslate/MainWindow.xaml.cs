@@ -379,9 +379,9 @@ public partial class MainWindow : Window
         this.Top = -10000; // 移出屏幕
     }
 
-    public void BreakConn_OnClick(object sender, RoutedEventArgs e)
+    public async void BreakConn_OnClick(object sender, RoutedEventArgs e)
     {
-        Task.Delay(500);
+        await Task.Delay(500);
         BreakConnAsync();
     }
 
@@ -451,6 +451,11 @@ public partial class MainWindow : Window
                     return;
                 }
 
+                if (App.audioView == null)
+                {
+                    App.audioView = new AudioView();
+                    App.audioView.Closed += (o, even) => { App.audioView = null; };
+                }
                 App.audioView.UserText.Text = jObject["data"]["nickname"].ToString();
                 App.audioView.PointsText.Text = jObject["data"]["points"].ToString();
                 App.audioView.MinuteText.Text = jObject["data"]["available_surplus_minute"].ToString();
@@ -654,6 +659,7 @@ public partial class MainWindow : Window
             officeView.Visibility = Visibility.Collapsed;
             subtitleView.Visibility = Visibility.Collapsed;
             screenshotView.Visibility = Visibility.Collapsed;
+            recordView.Visibility = Visibility.Collapsed;
             if (App.IfLogin)
             {
                 meetView.Visibility = Visibility.Visible;

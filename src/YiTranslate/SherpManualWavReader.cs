@@ -18,7 +18,7 @@ namespace YiTranslate
             using (var reader = new AudioFileReader(filePath))
             {
                 // 获取音频格式信息
-                CheckAudioFormat(reader.WaveFormat, filePath);
+                CheckAudioFormat(reader.WaveFormat, filePath, reader.TotalTime);
 
                 // 读取所有音频数据
                 float[] samples = new float[reader.Length / (reader.WaveFormat.BitsPerSample / 8)];
@@ -51,15 +51,13 @@ namespace YiTranslate
         }
 
 
-        private static void CheckAudioFormat(WaveFormat format, string filePath)
+        private static void CheckAudioFormat(WaveFormat format, string filePath, TimeSpan duration)
         {
             Console.WriteLine($"文件: {Path.GetFileName(filePath)}");
             Console.WriteLine($"  采样率: {format.SampleRate}Hz");
             Console.WriteLine($"  声道数: {format.Channels}");
             Console.WriteLine($"  位深度: {format.BitsPerSample}-bit");
-            // AverageBytesPerSecond divided by SampleRate is bytes per sample frame, not the file
-            // length.
-            Console.WriteLine($"  时长: {TimeSpan.FromSeconds((double)format.AverageBytesPerSecond / format.SampleRate):hh\\:mm\\:ss}");
+            Console.WriteLine($"  时长: {duration:hh\\:mm\\:ss}");
 
             if (format.SampleRate != 16000)
             {

@@ -95,7 +95,7 @@ namespace YiTranslate
             {
                 case "center":
                     // Center and plain top/bottom do not reset the offsets, so values set by a
-                    // corner case or the absolute overload carry over.
+                    // corner case or the offset overload carry over.
                     _popup.Placement = PlacementMode.Center;
                     break;
                 case "top":
@@ -117,14 +117,14 @@ namespace YiTranslate
                     _popup.VerticalOffset = 10;
                     break;
                 case "bottomleft":
-                    _popup.Placement = PlacementMode.Bottom;
+                    // Relative to the window's top-left: on a 600-high window the toast's top is
+                    // 500 down, 100 above the bottom edge.
+                    _popup.Placement = PlacementMode.Relative;
                     _popup.HorizontalOffset = 10;
-                    // On a 600-high window the vertical offset is 500 below the bottom placement
-                    // point.
                     _popup.VerticalOffset = App.mainWindow.ActualHeight - 100;
                     break;
                 case "bottomright":
-                    _popup.Placement = PlacementMode.Bottom;
+                    _popup.Placement = PlacementMode.Relative;
                     _popup.HorizontalOffset = App.mainWindow.ActualWidth - 320;
                     _popup.VerticalOffset = App.mainWindow.ActualHeight - 100;
                     break;
@@ -154,8 +154,8 @@ namespace YiTranslate
             _textBlock.Text = message;
             _popup.PlacementTarget = App.mainWindow;
             
-            // 直接使用绝对偏移量定位
-            _popup.Placement = PlacementMode.Absolute;
+            // 相对主窗口左上角的偏移量定位
+            _popup.Placement = PlacementMode.Relative;
             _popup.HorizontalOffset = horizontalOffset;
             _popup.VerticalOffset = verticalOffset;
 

@@ -466,7 +466,7 @@ namespace YiTranslate
         {
             if (json.SelectToken("device") != null && json["device"].ToString() != "computer")
             {
-                if (json["behavior"].ToString() == "quit" || json["behavior"].ToString() == "clear")
+                if (json["behavior"]?.ToString() == "quit" || json["behavior"]?.ToString() == "clear")
                 {
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
@@ -492,11 +492,11 @@ namespace YiTranslate
             }
             if (json.SelectToken("device") != null)
             {
-                if (json["behavior"].ToString() == "1")
+                if (json["behavior"]?.ToString() == "1")
                 {
                     BreakConnInt = 4;//4设置断开连接标志
                 }
-                else if (json["behavior"].ToString() == "allow_add")
+                else if (json["behavior"]?.ToString() == "allow_add")
                 {
                     if (CanConn) return;
                     else CanConn = true;

@@ -34,9 +34,10 @@ namespace YiTranslate
                     return response;
                 }
             }
-            catch (HttpRequestException httpEx)
+            catch (Exception ex)
             {
-                MyConsole.WriteLine($"主API请求失败: {httpEx}\r\n{httpEx.Message}");
+                // A timeout or any other failure of the primary moves on to the fallback as well.
+                MyConsole.WriteLine($"主API请求失败: {ex}\r\n{ex.Message}");
                 // 主接口失败，继续尝试备用接口
             }
 
@@ -165,30 +166,41 @@ namespace YiTranslate
             {
                 foreach (string url in SettingLoadModel.toTran)
                 {
-                    string appkey = url + "/text?app_key=YOUR_APP_KEY";
-                    TouchSocket.WriteLangDebug($"ToTranslateAsync 请求: url={url} soure={soure} traget={traget} textLen={text?.Length ?? 0}");
-                    string json = JsonConvert.SerializeObject(
-                        new ToTranModel { text = text, source = soure, target = traget }
-                    );
-                    TouchSocket.WriteLangDebug("ToTranslateAsync body=" + json);
-                    // 15s 超时保护
-                    var httpTask = HttpHelper.DoHttpPostAsync1(appkey, json);
-                    var timeoutTask = Task.Delay(15000);
-                    string httppost;
-                    if (await Task.WhenAny(httpTask, timeoutTask) == httpTask)
-                        httppost = await httpTask;
-                    else
-                        throw new TimeoutException("ToTranslateAsync timeout after 15s");
-                    JObject jsonObj = JObject.Parse(httppost);
-                    if (jsonObj["errCode"].ToString() == "0")
+                    // A failing server (error or exception) leaves the sentinel and the next one is tried;
+                    // the first that answers gives the translation.
+                    try
                     {
-                        translate = jsonObj["data"]["text"].ToString();
-                        TouchSocket.WriteLangDebug($"ToTranslateAsync 成功: resultLen={translate?.Length ?? 0}");
+                        string appkey = url + "/text?app_key=YOUR_APP_KEY";
+                        TouchSocket.WriteLangDebug($"ToTranslateAsync 请求: url={url} soure={soure} traget={traget} textLen={text?.Length ?? 0}");
+                        string json = JsonConvert.SerializeObject(
+                            new ToTranModel { text = text, source = soure, target = traget }
+                        );
+                        TouchSocket.WriteLangDebug("ToTranslateAsync body=" + json);
+                        // 15s 超时保护
+                        var httpTask = HttpHelper.DoHttpPostAsync1(appkey, json);
+                        var timeoutTask = Task.Delay(15000);
+                        string httppost;
+                        if (await Task.WhenAny(httpTask, timeoutTask) == httpTask)
+                            httppost = await httpTask;
+                        else
+                            throw new TimeoutException("ToTranslateAsync timeout after 15s");
+                        JObject jsonObj = JObject.Parse(httppost);
+                        if (jsonObj["errCode"].ToString() == "0")
+                        {
+                            translate = jsonObj["data"]["text"].ToString();
+                            TouchSocket.WriteLangDebug($"ToTranslateAsync 成功: resultLen={translate?.Length ?? 0}");
+                            break;
+                        }
+                        else
+                        {
+                            translate = "!@#$%^&*()";
+                            TouchSocket.WriteLangDebug($"ToTranslateAsync 失败: errCode={jsonObj["errCode"]}");
+                        }
                     }
-                    else
+                    catch (Exception ex)
                     {
                         translate = "!@#$%^&*()";
-                        TouchSocket.WriteLangDebug($"ToTranslateAsync 失败: errCode={jsonObj["errCode"]}");
+                        TouchSocket.WriteLangDebug("ToTranslateAsync 异常: " + ex.GetType().Name + " - " + ex.Message);
                     }
                 }
             }

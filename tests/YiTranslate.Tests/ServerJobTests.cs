@@ -71,8 +71,36 @@ namespace YiTranslate.Tests
             Assert.Equal("[en-US] 你好", await TranslateFactory.Translation("你好", "zh-CN", "en-US"));
             Assert.Equal("[zh-CN] hello", await TranslateFactory.TranslationScanpen("hello", "en", "zh-CN"));
 
+            // The first server that answers gives the translation; a dead one is passed over.
+            SettingLoadModel.toTran = new List<string> { server.Url, Dead };
+            Assert.Equal("[en-US] 你好", await TranslateFactory.Translation("你好", "zh-CN", "en-US"));
+            SettingLoadModel.toTran = new List<string> { Dead, server.Url };
+            Assert.Equal("[en-US] 你好", await TranslateFactory.Translation("你好", "zh-CN", "en-US"));
+
             SettingLoadModel.toTran = new List<string> { Dead };
             Assert.Equal("!@#$%^&*()", await TranslateFactory.Translation("你好", "zh-CN", "en-US"));
+        }
+
+        [Fact]
+        public async Task WebSocketSendsItsFirstMessageAndReturnsWhileTheSocketIsOpen()
+        {
+            string relay = "ws" + server.Url.Substring(4) + "/wss";
+            var received = new TaskCompletionSource<string>();
+            using var socket = new System.Net.WebSockets.ClientWebSocket();
+            Task<string> connect = new YiTranslate.WebSocket().ConnectToWebSocket(relay,
+                "{\"path\":\"broadcast.join\",\"roomId\":\"ws-test\"}", m => received.TrySetResult(m), socket);
+            Assert.Same(connect, await Task.WhenAny(connect, Task.Delay(5000)));
+            Assert.Equal("1", await connect);
+
+            using var peer = new System.Net.WebSockets.ClientWebSocket();
+            await peer.ConnectAsync(new Uri(relay), CancellationToken.None);
+            byte[] hello = System.Text.Encoding.UTF8.GetBytes("{\"path\":\"broadcast.send\",\"roomId\":\"ws-test\",\"data\":\"hi\"}");
+            for (int i = 0; i < 50 && !received.Task.IsCompleted; i++)
+            {
+                await peer.SendAsync(hello, System.Net.WebSockets.WebSocketMessageType.Text, true, CancellationToken.None);
+                await Task.WhenAny(received.Task, Task.Delay(100));
+            }
+            Assert.Contains("\"hi\"", await received.Task);
         }
 
         class Recorder : IProgress<(int progress, long bytesReceived, long totalBytes)>
