@@ -22,10 +22,9 @@ namespace YiTranslate.Views
         DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(CopyTextBox),
         new PropertyMetadata(TextWrapping.NoWrap, OnTextWrappingPropertyChanged));
         /// <summary>
-        /// A separate TextBox never placed in the visual tree; AppendText, Select and ScrollToEnd
-        /// act on it, not on the displayed MainTextBox.
+        /// The displayed MainTextBox, which AppendText, Select and ScrollToEnd act on.
         /// </summary>
-        private TextBox textBox = new TextBox();
+        private TextBox textBox => MainTextBox;
         public CopyTextBox()
         {
             InitializeComponent();

@@ -23,7 +23,7 @@ namespace YiTranslate.Views
             newTextBlockBox.txtBox.FontSize = this.txtBox.FontSize;
             // This assigns the same brush instance rather than a copy.
             newTextBlockBox.txtBox.Foreground = this.txtBox.Foreground;
-            this.FontSize = 18;
+            newTextBlockBox.FontSize = 18;
             return newTextBlockBox;
         }
     }
