@@ -34,8 +34,11 @@ namespace YiTranslate.Views
 
         private void Copy_Click(object sender, RoutedEventArgs e)
         {
-            //复制
-            System.Windows.Forms.Clipboard.SetText(TranBlk.Text);
+            //复制; the clipboard call throws on empty text
+            if (!string.IsNullOrEmpty(TranBlk.Text))
+            {
+                System.Windows.Forms.Clipboard.SetText(TranBlk.Text);
+            }
         }
 
         private void Save_Click(object sender, RoutedEventArgs e)

@@ -270,14 +270,15 @@ namespace YiTranslate.Views
 
         private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The outer border resets Move on each press; the centre grid's own handlers run first
-            // and set it to 1, which the bubbled border handler then overwrites.
+            // The outer border resets Move on each press outside the centre grid; a press in the
+            // grid sets it to 1 and is handled there, so it does not bubble up to this handler.
             Move = 0;
         }
 
         private void CenterGird_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Move = 1;
+            e.Handled = true;
         }
 
         private void CenterGird_MouseMove(object sender, MouseEventArgs e)

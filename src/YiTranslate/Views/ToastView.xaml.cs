@@ -28,7 +28,7 @@ namespace YiTranslate.Views
             });
 
             // The fade-out starts two seconds in, and HoldEnd keeps the opacity at zero once it
-            // ends.
+            // ends. It is composed with the fade-in, so it does not replace it at once.
             BeginAnimation(OpacityProperty, new DoubleAnimation
             {
                 From = 1,
@@ -36,7 +36,7 @@ namespace YiTranslate.Views
                 BeginTime = TimeSpan.FromSeconds(2),
                 Duration = TimeSpan.FromSeconds(0.5),
                 FillBehavior = FillBehavior.HoldEnd
-            });
+            }, HandoffBehavior.Compose);
         }
     }
 }
