@@ -160,11 +160,9 @@ namespace YiTranslate.Views
                 SettingLoad.VoiceWinKeyItem = comBox.SelectedItem.ToString();
             }
 
-            // The index comes from captureBox, not from the sender, so VoiceWinKeyIndex follows
-            // the screenshot modifier box.
-            if (captureBox.SelectedValue != null && SetView.MainLoad != 0)
+            if (comBox != null && comBox.SelectedValue != null && SetView.MainLoad != 0)
             {
-                SettingLoad.VoiceWinKeyIndex = captureBox.SelectedIndex;
+                SettingLoad.VoiceWinKeyIndex = comBox.SelectedIndex;
             }
         }
 
@@ -177,11 +175,9 @@ namespace YiTranslate.Views
                 SettingLoad.VoiceLetKeyItem = comBox.SelectedItem.ToString();
             }
 
-            // As above, VoiceLetKeyIndex is taken from captureBox.SelectedIndex and not from the
-            // letter list in the sender.
-            if (captureBox.SelectedValue != null && SetView.MainLoad != 0)
+            if (comBox != null && comBox.SelectedValue != null && SetView.MainLoad != 0)
             {
-                SettingLoad.VoiceLetKeyIndex = captureBox.SelectedIndex;
+                SettingLoad.VoiceLetKeyIndex = comBox.SelectedIndex;
             }
         }
 
