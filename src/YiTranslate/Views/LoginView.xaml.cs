@@ -84,9 +84,8 @@ namespace YiTranslate.Views
             if (App.mainWindow.meetRadBtn.IsChecked == true) { App.mainWindow.meetView.Visibility = Visibility.Visible; }
             WebServices webServices = new WebServices();
             JObject jsonObject = await webServices.GetUsetInfoAsync();//获取用户ID
-            // A missing response or a missing errCode throws here, because jsonObject is indexed
-            // without a null check.
-            if (jsonObject["errCode"].ToString() != "0")
+            // A missing response or a missing errCode ends here like any other error code.
+            if (jsonObject?["errCode"]?.ToString() != "0")
             {
                 return;
             }
@@ -125,9 +124,16 @@ namespace YiTranslate.Views
         {
             string phoneNumber = PhoneTextBlk.Text;
             string codeNumber = CodeTextBlk.Text;
-            // Runs as async void, so an exception from the request or the JSON is not caught by
-            // the caller.
-            JObject loginToken = await webServices.PhoneNumLogin(phoneNumber, codeNumber);
+            // Runs as async void, so a failed request is caught here and ends the login.
+            JObject loginToken = null;
+            try
+            {
+                loginToken = await webServices.PhoneNumLogin(phoneNumber, codeNumber);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("验证码登录出错: " + ex.Message);
+            }
             if (loginToken != null)
             {
                 if (loginToken["errCode"].ToString() == "0")
@@ -157,11 +163,18 @@ namespace YiTranslate.Views
         private async void GetLoginCode()
         {
             string phoneNumber = PhoneTextBlk.Text;
-            // Only an 11-digit number asks for a code, but the countdown in GetCodeBtn_Click still
-            // starts for any length.
+            // Only an 11-digit number asks for a code, and only then does GetCodeBtn_Click start
+            // the countdown.
             if (phoneNumber.Length == 11)
             {
-                await webServices.GetPhoneNumLoginCode(phoneNumber);
+                try
+                {
+                    await webServices.GetPhoneNumLoginCode(phoneNumber);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("获取验证码出错: " + ex.Message);
+                }
             }
         }
 
@@ -177,6 +190,8 @@ namespace YiTranslate.Views
                 {
                     var jsonJob = await webServices.GetQRCodeState(QRCode);
                     await Task.Delay(800);
+                    // A refresh has replaced this code, so its states no longer belong on screen.
+                    if (QRCode != qrCode) break;
                     if (jsonJob != null)
                     {
                         if (jsonJob["data"]?.SelectToken("qrCodeState") != null)
@@ -188,13 +203,19 @@ namespace YiTranslate.Views
                                 case "OK"://登录成功
 
                                     Console.WriteLine("状态为OK");
-                                    // The token from this exchange is stored even when it is null,
-                                    // and IfLogin is set anyway.
+                                    // Without a token from this exchange the used code is shown as
+                                    // invalid, so the user can refresh it, and no login happens.
                                     var jsonObject = await webServices.GetLoginToken(jsonJob["data"]["appLoginVo"]["accessToken"]?.ToString());
-                                    Console.WriteLine("登录成功");
-                                    App.LoginToken = jsonObject?["data"]?["token"]?.ToString();
-                                    App.IfLogin = true;
+                                    string token = jsonObject?.SelectToken("data.token")?.ToString();
                                     shouldContinue = false;
+                                    if (string.IsNullOrEmpty(token))
+                                    {
+                                        InvalidBorder.Visibility = Visibility.Visible;
+                                        break;
+                                    }
+                                    Console.WriteLine("登录成功");
+                                    App.LoginToken = token;
+                                    App.IfLogin = true;
                                     await LoginSuccessAsync();
                                     break;
 
@@ -342,7 +363,10 @@ namespace YiTranslate.Views
             // GetLoginCode is async void and is not awaited, so the countdown starts before the
             // request finishes, whether or not it succeeds.
             GetLoginCode();
-            StartCountdown();
+            if (PhoneTextBlk.Text.Length == 11)
+            {
+                StartCountdown();
+            }
         }
         // 登录按钮
         private void LoginBtn_Click(object sender, RoutedEventArgs e)
@@ -360,7 +384,16 @@ namespace YiTranslate.Views
         public async void RefreshBtn_Click(object sender, RoutedEventArgs e)
         {
             //添加二维码
-            await AddQRCodeAsync();
+            try
+            {
+                await AddQRCodeAsync();
+            }
+            catch (Exception ex)
+            {
+                // The refresh button stays shown, so the user can try again.
+                Console.WriteLine("获取二维码出错: " + ex.Message);
+                return;
+            }
             ScanSucceedBorder.Visibility = Visibility.Hidden;
             InvalidBorder.Visibility = Visibility.Hidden;
             QRCodeImg.Visibility = Visibility.Visible;
