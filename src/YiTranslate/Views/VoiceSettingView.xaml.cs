@@ -114,8 +114,9 @@ namespace YiTranslate.Views
                     this.OnSelectedOptionChanged?.Invoke("", "");
 
                     // Stored before SetLanguageAsync, which reads it to restore the selection
-                    // after rebuilding the list.
-                    SettingLoadModel.Language_Index = useLangBox.SelectedIndex;
+                    // after rebuilding the list; it is the index this pass applied (ViewLang), not
+                    // a selection made during the await above.
+                    SettingLoadModel.Language_Index = SettingLoadModel.ViewLang;
                     SettingLoadModel.LangParams = await webServices.GetLangParamAsync(SettingLoadModel.Language);
                     App.mainWindow.screenshotView.SetDictationSpeech(SettingLoadModel.LangParams);
                     await App.mainWindow.recordView.ReadOfflineLanguageList();
@@ -142,12 +143,12 @@ namespace YiTranslate.Views
                     // handler again; _isProcessing is still true at that point, so the nested call
                     // is stored as pending and not run.
                     await SetLanguageAsync();
-                    // Released before the loop check, so a selection made after this point starts
-                    // a new pass of its own.
-                    _isProcessing = false;      // 做完，释放锁
 
 
-                } while (_pendingIdx >= 0 && useLangBox.SelectedIndex != _pendingIdx); // 有新候选就再跑一圈
+                } while (_pendingIdx >= 0 && SettingLoadModel.Language_Index != _pendingIdx); // 有新候选就再跑一圈
+                // Released after the loop, so a selection made after this point starts a new pass
+                // of its own.
+                _isProcessing = false;      // 做完，释放锁
             }
             catch (Exception ex)
             {
@@ -203,8 +204,8 @@ namespace YiTranslate.Views
             };
             // 设置 ComboBox 数据源
             useLangBox.ItemsSource = values;
-            // Restoring the index raises SelectionChanged again.
-            useLangBox.SelectedIndex = SettingLoadModel.Language_Index;
+            // Restoring the index raises SelectionChanged again; a choice still pending is kept.
+            useLangBox.SelectedIndex = _pendingIdx >= 0 ? _pendingIdx : SettingLoadModel.Language_Index;
             SettingLoad.SettingSave();
         }
 
