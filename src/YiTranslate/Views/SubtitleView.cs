@@ -306,7 +306,7 @@ namespace YiTranslate.Views
                         // Screen.AllScreens.
                         if (disPlayList[0].Width == disPlayList[1].Width)
                         {
-                            subtitleDisplay.Left = disPlayList[0].Width + (screen.Bounds.Size.Width / DPI);
+                            subtitleDisplay.Left = disPlayList[0].Width + (screen.Bounds.Size.Width * 0.1 / DPI);
                             subtitleDisplay.Top = (screen.Bounds.Height * 0.75) / DPI;
                         }
                         else
@@ -324,6 +324,8 @@ namespace YiTranslate.Views
             subtitleDisplay.Width = ((screen.Bounds.Width) * 0.8) / YiTranslate.TouchSocket.Dpi;
             subtitleDisplay.Height = ((screen.Bounds.Height) * 0.24) / YiTranslate.TouchSocket.Dpi;
 
+            // Removed first, so repeated floating selections keep a single handler.
+            subtitleDisplay.subtitleStateEvent -= SetTitle;
             subtitleDisplay.subtitleStateEvent += SetTitle;
 
             subtitleDisplay.SuttitleState = 1;
@@ -589,6 +591,8 @@ namespace YiTranslate.Views
                     catch (Exception ex)
                     {
                         MyConsole.WriteLine("复制文件时出错: " + ex.ToString() + "\r\n" + ex.Message);
+                        ErrorView errorView = new ErrorView("复制文件时出错: " + ex.Message);
+                        errorView.ShowDialog();
                     }
                 }
             }
