@@ -17,8 +17,8 @@ namespace YiTranslate.Views
     {
         /// <summary>
         /// Set while a connect attempt runs; a second click while true shows the "connect
-        /// frequently" notice and clears the flag instead of connecting. The finally block also
-        /// clears it, so an empty code or exception never leaves it stuck.
+        /// frequently" notice instead of connecting and leaves the flag to the running attempt,
+        /// whose finally block clears it, so an empty code or exception never leaves it stuck.
         /// </summary>
         public bool ConnIngBool = false;//当连接时，阻止频繁连接
         public DialogView dialogView;
@@ -33,6 +33,7 @@ namespace YiTranslate.Views
         }
         private async void Conn_OnClick(object sender, RoutedEventArgs e)
         {
+            bool connStarted = false;
             try
             {
                 if (!App.touchSocketConnStatus)//若未连接翻译服务，则连接服务。
@@ -52,7 +53,6 @@ namespace YiTranslate.Views
                     dialogView.cancelBtn.Visibility = Visibility.Collapsed;
                     dialogView.verifyBtn.Width = 239;
                     dialogView.verifyBtn.Content = Application.Current.TryFindResource("SURE") as string;
-                    ConnIngBool = false;//解除频繁连接限制
                     dialogView.ShowDialog();
                     connBtn.Content = Application.Current.TryFindResource("conn") as string;
                     connBtn.IsEnabled = true;
@@ -61,6 +61,7 @@ namespace YiTranslate.Views
 
                 connBtn.IsEnabled = false;
                 ConnIngBool = true;
+                connStarted = true;
                 // Cleared before joining so a stale true from an earlier device cannot count as
                 // this device's reply.
                 TouchSocket.CanConn = false;
@@ -127,10 +128,17 @@ namespace YiTranslate.Views
             catch (Exception except)// 异常处理块  
             {
                 MyConsole.WriteLine(except+"\r\n"+except.Message);
+                connBtn.Content = Application.Current.TryFindResource("conn") as string;
+                connBtn.IsEnabled = true;
+                ErrorView errorView = new ErrorView(except.Message);
+                errorView.ShowDialog();
             }
             finally
             {
-                ConnIngBool = false;
+                if (connStarted)
+                {
+                    ConnIngBool = false;
+                }
             }
         }
         /// <summary>

@@ -364,6 +364,7 @@ namespace YiTranslate.Views
         /// <param name="e"></param>
         private async void Conn_OnClick(object sender, RoutedEventArgs e)
         {
+            bool connStarted = false;
             try
             {
                 // This retries the socket connection when the attempt in Window_Loaded failed,
@@ -375,7 +376,8 @@ namespace YiTranslate.Views
                 }
 
                 // ConnIngBool guards against a second click while a connect is in progress. The
-                // finally block always clears it, including on an early return or an exception.
+                // finally block of the click that set it clears it, including on an early return or
+                // an exception; a rejected click leaves it set.
                 if (ConnIngBool)
                 {
                     dialogView = new DialogView(SettingLoadModel.InterfaceContent["data"]["conn_frequently"].ToString());
@@ -384,7 +386,6 @@ namespace YiTranslate.Views
                     dialogView.cancelBtn.Visibility = Visibility.Collapsed;
                     dialogView.verifyBtn.Width = 239;
                     dialogView.verifyBtn.Content = SettingLoadModel.InterfaceContent["data"]["SURE"].ToString();
-                    ConnIngBool = false;
                     dialogView.ShowDialog();
                     connBtn.Content = SettingLoadModel.InterfaceContent["data"]["conn"].ToString();
                     connBtn.IsEnabled = true;
@@ -396,6 +397,7 @@ namespace YiTranslate.Views
                 // earlier attempt cannot count.
                 connBtn.IsEnabled = false;
                 ConnIngBool = true;
+                connStarted = true;
                 TouchSocket.CanConn = false;
                 EqCanvas.Visibility = Visibility.Collapsed;
                 // Only letters and digits are kept, then the cleaned value is written back to the
@@ -454,7 +456,10 @@ namespace YiTranslate.Views
             }
             finally
             {
-                ConnIngBool = false;
+                if (connStarted)
+                {
+                    ConnIngBool = false;
+                }
             }
 
         }
@@ -832,9 +837,9 @@ namespace YiTranslate.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        public void BreakConn_OnClickAsync(object sender, RoutedEventArgs e)
+        public async void BreakConn_OnClickAsync(object sender, RoutedEventArgs e)
         {
-            Task.Delay(500);
+            await Task.Delay(500);
             BreakConnAsync();
         }
         /// <summary>
