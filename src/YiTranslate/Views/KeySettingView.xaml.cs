@@ -160,7 +160,7 @@ namespace YiTranslate.Views
                 SettingLoad.VoiceWinKeyItem = comBox.SelectedItem.ToString();
             }
 
-            if (comBox != null && comBox.SelectedValue != null && SetView.MainLoad != 0)
+            if (comBox.SelectedValue != null && SetView.MainLoad != 0)
             {
                 SettingLoad.VoiceWinKeyIndex = comBox.SelectedIndex;
             }
@@ -175,7 +175,7 @@ namespace YiTranslate.Views
                 SettingLoad.VoiceLetKeyItem = comBox.SelectedItem.ToString();
             }
 
-            if (comBox != null && comBox.SelectedValue != null && SetView.MainLoad != 0)
+            if (comBox.SelectedValue != null && SetView.MainLoad != 0)
             {
                 SettingLoad.VoiceLetKeyIndex = comBox.SelectedIndex;
             }

@@ -124,16 +124,9 @@ namespace YiTranslate.Views
         {
             string phoneNumber = PhoneTextBlk.Text;
             string codeNumber = CodeTextBlk.Text;
-            // Runs as async void, so a failed request is caught here and ends the login.
-            JObject loginToken = null;
-            try
-            {
-                loginToken = await webServices.PhoneNumLogin(phoneNumber, codeNumber);
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("验证码登录出错: " + ex.Message);
-            }
+            // Runs as async void, so an exception from the request or the JSON is not caught by
+            // the caller.
+            JObject loginToken = await webServices.PhoneNumLogin(phoneNumber, codeNumber);
             if (loginToken != null)
             {
                 if (loginToken["errCode"].ToString() == "0")
@@ -167,14 +160,7 @@ namespace YiTranslate.Views
             // the countdown.
             if (phoneNumber.Length == 11)
             {
-                try
-                {
-                    await webServices.GetPhoneNumLoginCode(phoneNumber);
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine("获取验证码出错: " + ex.Message);
-                }
+                await webServices.GetPhoneNumLoginCode(phoneNumber);
             }
         }
 
@@ -384,16 +370,7 @@ namespace YiTranslate.Views
         public async void RefreshBtn_Click(object sender, RoutedEventArgs e)
         {
             //添加二维码
-            try
-            {
-                await AddQRCodeAsync();
-            }
-            catch (Exception ex)
-            {
-                // The refresh button stays shown, so the user can try again.
-                Console.WriteLine("获取二维码出错: " + ex.Message);
-                return;
-            }
+            await AddQRCodeAsync();
             ScanSucceedBorder.Visibility = Visibility.Hidden;
             InvalidBorder.Visibility = Visibility.Hidden;
             QRCodeImg.Visibility = Visibility.Visible;
