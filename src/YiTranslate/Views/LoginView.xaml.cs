@@ -84,9 +84,8 @@ namespace YiTranslate.Views
             if (App.mainWindow.meetRadBtn.IsChecked == true) { App.mainWindow.meetView.Visibility = Visibility.Visible; }
             WebServices webServices = new WebServices();
             JObject jsonObject = await webServices.GetUsetInfoAsync();//获取用户ID
-            // A missing response or a missing errCode throws here, because jsonObject is indexed
-            // without a null check.
-            if (jsonObject["errCode"].ToString() != "0")
+            // A missing response or a missing errCode ends here like any other error code.
+            if (jsonObject?["errCode"]?.ToString() != "0")
             {
                 return;
             }
@@ -157,8 +156,8 @@ namespace YiTranslate.Views
         private async void GetLoginCode()
         {
             string phoneNumber = PhoneTextBlk.Text;
-            // Only an 11-digit number asks for a code, but the countdown in GetCodeBtn_Click still
-            // starts for any length.
+            // Only an 11-digit number asks for a code, and only then does GetCodeBtn_Click start
+            // the countdown.
             if (phoneNumber.Length == 11)
             {
                 await webServices.GetPhoneNumLoginCode(phoneNumber);
@@ -177,6 +176,8 @@ namespace YiTranslate.Views
                 {
                     var jsonJob = await webServices.GetQRCodeState(QRCode);
                     await Task.Delay(800);
+                    // A refresh has replaced this code, so its states no longer belong on screen.
+                    if (QRCode != qrCode) break;
                     if (jsonJob != null)
                     {
                         if (jsonJob["data"]?.SelectToken("qrCodeState") != null)
@@ -188,13 +189,19 @@ namespace YiTranslate.Views
                                 case "OK"://登录成功
 
                                     Console.WriteLine("状态为OK");
-                                    // The token from this exchange is stored even when it is null,
-                                    // and IfLogin is set anyway.
+                                    // Without a token from this exchange the used code is shown as
+                                    // invalid, so the user can refresh it, and no login happens.
                                     var jsonObject = await webServices.GetLoginToken(jsonJob["data"]["appLoginVo"]["accessToken"]?.ToString());
-                                    Console.WriteLine("登录成功");
-                                    App.LoginToken = jsonObject?["data"]?["token"]?.ToString();
-                                    App.IfLogin = true;
+                                    string token = jsonObject?.SelectToken("data.token")?.ToString();
                                     shouldContinue = false;
+                                    if (string.IsNullOrEmpty(token))
+                                    {
+                                        InvalidBorder.Visibility = Visibility.Visible;
+                                        break;
+                                    }
+                                    Console.WriteLine("登录成功");
+                                    App.LoginToken = token;
+                                    App.IfLogin = true;
                                     await LoginSuccessAsync();
                                     break;
 
@@ -342,7 +349,10 @@ namespace YiTranslate.Views
             // GetLoginCode is async void and is not awaited, so the countdown starts before the
             // request finishes, whether or not it succeeds.
             GetLoginCode();
-            StartCountdown();
+            if (PhoneTextBlk.Text.Length == 11)
+            {
+                StartCountdown();
+            }
         }
         // 登录按钮
         private void LoginBtn_Click(object sender, RoutedEventArgs e)
