@@ -51,6 +51,7 @@ namespace YiTranslate.Views
         private long _currentFileSize = 0;
         private bool _sizeLimitReached = false;
         private bool _warningShown = false;
+        private bool _restartAfterStop = false; // 达到大小限制后，旧录音停止时再开始新的录音
 
         private int _selectedDeviceNumber;
         private List<AudioInputDevice> _audioDevices;
@@ -166,6 +167,8 @@ namespace YiTranslate.Views
 
                 _isRecording = true;
                 _isPaused = false;
+                PasueImg.Visibility = Visibility.Visible;
+                ContinueImg.Visibility = Visibility.Collapsed;
 
 
                 UpdateUIRecordingStarted();
@@ -342,7 +345,8 @@ namespace YiTranslate.Views
                     // 如果用户选择开启新的录音
                     if (result == MessageBoxResult.Yes)
                     {
-                        StartRecording();
+                        // 旧录音的停止事件尚未执行，新的录音在 WaveIn_RecordingStopped 中开始
+                        _restartAfterStop = true;
                     }
                 });
             }
@@ -353,7 +357,7 @@ namespace YiTranslate.Views
         /// </summary>
         private void ShowSizeWarning()
         {
-            this.Dispatcher.Invoke(() =>
+            this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 // Example: at 281 MB written, remaining is 300 - 281 = 19.00 MB.
                 double remainingMB = (MAX_FILE_SIZE_BYTES - _currentFileSize) / (1024.0 * 1024.0);
@@ -402,10 +406,9 @@ namespace YiTranslate.Views
                 stackPanel.Children.Add(button);
                 
                 warningWindow.Content = stackPanel;
-                // ShowDialog inside Dispatcher.Invoke keeps the capture thread waiting until the
-                // user presses the button.
+                // BeginInvoke lets the capture thread go on writing while the dialog is open.
                 warningWindow.ShowDialog();
-            });
+            }));
         }
         
         /// <summary>
@@ -443,7 +446,13 @@ namespace YiTranslate.Views
             }
             catch (Exception ex)
             {
-                // 在后台线程中不能显示UI错误
+                // 写入失败（如磁盘已满）时丢弃之后的数据，停止录音并告知用户
+                _isPaused = true;
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    StopRecording();
+                    ShowError("写入录音失败: " + ex.Message);
+                }));
             }
         }
 
@@ -467,6 +476,13 @@ namespace YiTranslate.Views
                     {
                         //主窗口文件列表刷新
                         RefreshFileList();
+                        // 设备出错（如麦克风被拔出）时录音已停止，恢复界面并提示
+                        if (e.Exception != null)
+                        {
+                            UpdateUIAfterStop();
+                            MinCanCelBtn.Visibility = Visibility.Collapsed;
+                            ShowError("录音已停止: " + e.Exception.Message);
+                        }
                     }));                    
                 }
             }
@@ -478,6 +494,11 @@ namespace YiTranslate.Views
             {
                 _isRecording = false;
                 _isCancelled = false;
+                if (_restartAfterStop)
+                {
+                    _restartAfterStop = false;
+                    this.Dispatcher.BeginInvoke(new Action(StartRecording));
+                }
             }
         }
         #endregion
@@ -606,6 +627,7 @@ namespace YiTranslate.Views
             }
             catch(Exception ex)
             {
+                ShowError("刷新文件列表失败: " + ex.Message);
             }
         }
         string FormatFileSize(long bytes)
@@ -698,6 +720,8 @@ namespace YiTranslate.Views
                 if (File.Exists(_tempFilePath))
                 {
                     File.Delete(_tempFilePath);
+                    // 同时删除本次录音创建的时间戳文件夹（仅在为空时）
+                    Directory.Delete(Path.GetDirectoryName(_tempFilePath));
                 }
             }
             catch 
@@ -754,6 +778,7 @@ namespace YiTranslate.Views
             this.MinWrapPanel.Visibility = System.Windows.Visibility.Visible;
             this.MaxStatckPancel.Visibility = System.Windows.Visibility.Collapsed;
             this.Width = 365;
+            this.BeginAnimation(Window.HeightProperty, null);
             this.Height = MIN_WINDOW_HEIGHT;
         }
 
@@ -762,6 +787,7 @@ namespace YiTranslate.Views
             this.MaxStatckPancel.Visibility = System.Windows.Visibility.Visible;
             this.MinWrapPanel.Visibility = System.Windows.Visibility.Collapsed;
             this.Width = 320;
+            this.BeginAnimation(Window.HeightProperty, null);
             this.Height = MAX_WINDOW_HEIGHT;
         }
 
@@ -833,8 +859,8 @@ namespace YiTranslate.Views
                 toValue: to,
                 TimeSpan.FromSeconds(0.3)
             );
-            // The animation keeps holding Height after it ends, so later direct Height assignments
-            // in MinBtn_Click and ToMaxBtn_Click have no effect until it is cleared.
+            // The animation keeps holding Height after it ends, so MinBtn_Click and ToMaxBtn_Click
+            // clear it before they set Height.
             this.BeginAnimation(Window.HeightProperty, animation);
         }
         private void OpenFileBtn_Click(object sender, RoutedEventArgs e)
