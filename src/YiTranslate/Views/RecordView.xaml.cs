@@ -1512,7 +1512,7 @@ namespace YiTranslate.Views
             // A star width of 0 hides the file-list column entirely. The 3* width restores it.
             GridColumn1.Width = new GridLength(0, GridUnitType.Star);
             LessenBtn.Visibility = Visibility.Visible;
-            UpstepBtn.Visibility = Visibility.Visible;
+            UpstepBtn.Visibility = Visibility.Hidden;
         }
 
         #endregion
@@ -1642,13 +1642,14 @@ namespace YiTranslate.Views
         {
             bool result = false;
             transferIng = true;
+            FolderItemModel fileItemModel = null;
             try
             {
                 TransferingStkPanel.Visibility = Visibility.Visible;
                 ContentStkPanel.Visibility = Visibility.Hidden;
                 TrasferStkPanel.Visibility = Visibility.Hidden;
                 int currentIndex = FileListView.SelectedIndex;
-                FolderItemModel fileItemModel = FileListView.SelectedItem as FolderItemModel;
+                fileItemModel = FileListView.SelectedItem as FolderItemModel;
                 if (fileItemModel != null)
                 {
                     // State 2 marks the item as in progress. CompleteEdit refuses renames while an
@@ -1679,12 +1680,18 @@ namespace YiTranslate.Views
                     JObject headers = (JObject)item["headers"];
                     await _webServices.UploadWavFile(filePath, url, headers);
                     string taskId = item["task_uuid"].ToString();
-                    StartPolling(taskId, currentIndex);
+                    StartPolling(taskId, filePath, fileItemModel);
                 }
                 result = true;
             }
             catch (Exception ex)
             {
+                // 转写未开始轮询，恢复未转写状态，以便重试或重命名
+                if (fileItemModel != null)
+                {
+                    fileItemModel.TransferState = 0;
+                }
+                transferIng = false;
                 var errorView = new ErrorView($"转写失败：{ex.Message}");
                 errorView.Owner = Application.Current.MainWindow;
                 errorView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -1693,10 +1700,11 @@ namespace YiTranslate.Views
 
             return result;
         }
-        public async void StartPolling(string uuid,int selectedIndex)
+        public async void StartPolling(string uuid, string audioFilePath, FolderItemModel fileItem)
         {
             // Only one poll loop runs at a time. A second call made while polling returns at once
-            // without polling its uuid.
+            // without polling its uuid. The result goes to the given file and item, not to
+            // whatever is selected when it arrives.
             if (isPolling) return;
 
             isPolling = true;
@@ -1718,20 +1726,19 @@ namespace YiTranslate.Views
                         isPolling = false;
 
                         // 使用 await 等待文档转换完成
-                        await Task.Run(() => _tool.AudioStringToWord(content, _selectedAudioFilePath));
+                        await Task.Run(() => _tool.AudioStringToWord(content, audioFilePath));
 
-                        var selectedItem = FileListView.SelectedItem as FolderItemModel;
-                        if (selectedItem != null)
+                        if (fileItem != null)
                         {
                             // The item is marked as transcribed (1) so that selecting it again
                             // loads the saved document instead of offering transcription.
-                            selectedItem.TransferState = 1;
+                            fileItem.TransferState = 1;
                             App.mainWindow.meetView.NotifyJavaScript();
                         }
                         TransferingStkPanel.Visibility = Visibility.Hidden;
                         ContentStkPanel.Visibility = Visibility.Visible;
                         TransferDockPanel.Visibility = Visibility.Visible;
-                        if (OffLineStkPanel.Visibility == Visibility.Collapsed)
+                        if (OffLineStkPanel.Visibility != Visibility.Visible && FileListView.SelectedItem == fileItem)
                         {
                             FileContentTextBlk.Visibility = Visibility.Visible;
                             TrasferStkPanel.Visibility = Visibility.Hidden; 
@@ -1746,7 +1753,7 @@ namespace YiTranslate.Views
                         }
                         // The task uuid is stored in the audio folder. ToMeetBtn_Click reads it
                         // back to open the same file in the meeting view.
-                        _tool.SaveUuidToFolder(_selectedAudioFolderPath, uuid);
+                        _tool.SaveUuidToFolder(Path.GetDirectoryName(audioFilePath), uuid);
                         Console.WriteLine("获取到内容，停止轮询");
                         break;
                     }
@@ -1762,9 +1769,12 @@ namespace YiTranslate.Views
                 }
                 finally
                 {
-                    // This finally runs after every loop pass, so transferIng goes back to false
-                    // after the first poll round, not when the text arrives.
-                    transferIng = false;
+                    // This finally runs after every loop pass; transferIng goes back to false only
+                    // when polling has ended, so no second job starts while this one polls.
+                    if (!isPolling)
+                    {
+                        transferIng = false;
+                    }
                 }
             }
         }
@@ -1825,9 +1835,9 @@ namespace YiTranslate.Views
                 string resultText = await sherpaTool.FileToSherpaAsync(filePath, asrCode, _onnxPath);
                 textResult = resultText;
                 #endregion
-                // The text panel is only filled while the language-pack panel is collapsed, so
-                // finishing a transcription does not overwrite that view.
-                if (OffLineStkPanel.Visibility == Visibility.Collapsed)
+                // The text panel is only filled while the language-pack panel is not shown and the
+                // transcribed item is still selected, so finishing does not overwrite another view.
+                if (OffLineStkPanel.Visibility != Visibility.Visible && FileListView.SelectedItem == fileItemModel)
                 {
                     FileContentTextBlk.Visibility = Visibility.Visible;
                     TrasferStkPanel.Visibility = Visibility.Hidden;
@@ -1835,7 +1845,7 @@ namespace YiTranslate.Views
                     FileContentTextBlk.Text = textResult;
                 }
 
-                FolderItemModel selectedItem = FileListView.SelectedItem as FolderItemModel;
+                FolderItemModel selectedItem = fileItemModel;
                 if (selectedItem != null)
                 {
                     selectedItem.TransferState = 1;
@@ -1849,6 +1859,11 @@ namespace YiTranslate.Views
             }
             catch (Exception ex)
             {
+                // 转写失败时恢复未转写状态，以便重试或重命名
+                if (fileItemModel != null)
+                {
+                    fileItemModel.TransferState = 0;
+                }
                 ErrorView errorView = new ErrorView(Application.Current.TryFindResource("transfer_fail") as string);
                 errorView.Owner = Application.Current.MainWindow;
                 errorView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -1856,7 +1871,7 @@ namespace YiTranslate.Views
             }
             finally
             {
-                if (OffLineStkPanel.Visibility == Visibility.Collapsed)
+                if (OffLineStkPanel.Visibility != Visibility.Visible)
                 {
                     if (result)
                     {
@@ -1873,7 +1888,10 @@ namespace YiTranslate.Views
                 // This runs whether or not the transcription succeeded, so no decrypted zip or
                 // unpacked model stays on disk after the call.
                 File.Delete(Path.Combine(modelFilePath + ".zip"));
-                Directory.Delete(_onnxPath, true);
+                if (Directory.Exists(_onnxPath))
+                {
+                    Directory.Delete(_onnxPath, true);
+                }
             }
 
             return result;
@@ -1981,9 +1999,25 @@ namespace YiTranslate.Views
                 StopAndCleanupAudio();
 
                 // The files are renamed first, while the old folder path is still valid. Only
-                // after that is the folder itself renamed.
-                RenameAllFiles(_selectedAudioFolderPath, this.AudioNameTextBLK.Text);
-                RenameFolder(_selectedAudioFolderPath, this.AudioNameTextBLK.Text);
+                // after that is the folder itself renamed. If a file or the folder cannot be
+                // renamed, the files already renamed get their old names back and the rename fails.
+                BatchRenameResult renameResult = RenameAllFiles(_selectedAudioFolderPath, newFileName);
+                try
+                {
+                    if (!renameResult.Success)
+                    {
+                        throw new IOException(renameResult.ErrorMessage);
+                    }
+                    RenameFolder(_selectedAudioFolderPath, newFileName);
+                }
+                catch
+                {
+                    foreach (RenamedFileInfo file in renameResult.RenamedFiles.Where(f => f.Success))
+                    {
+                        File.Move(Path.Combine(_selectedAudioFolderPath, file.NewName), Path.Combine(_selectedAudioFolderPath, file.OldName));
+                    }
+                    throw;
+                }
                 ReloadData();
                 return true;
             }
