@@ -221,6 +221,8 @@ namespace YiTranslate.Views
                 var language =await LoadOnlineLanguagesAsync();
                 onlineLanguageList= language;
             }
+            // 等待列表期间已切换到离线转写时，不覆盖离线列表
+            if (transferType != 0) return;
             LangCombox.ItemsSource = onlineLanguageList;
             LangCombox.DisplayMemberPath = "localeName";
             LangCombox.SelectedValuePath = "langId";
