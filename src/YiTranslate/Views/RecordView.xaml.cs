@@ -1746,7 +1746,8 @@ namespace YiTranslate.Views
                             FileContentTextBlk.Text = content;
                         }
                         JObject jObject = await _webServices.GetUsetInfoAsync();
-                        if (jObject["errCode"].ToString() == "0")
+                        // The recorder window may be closed; the uuid below is saved either way.
+                        if (jObject["errCode"].ToString() == "0" && App.audioView != null)
                         {
                             App.audioView.PointsText.Text = jObject["data"]["points"].ToString();
                             App.audioView.MinuteText.Text = jObject["data"]["available_surplus_minute"].ToString();
