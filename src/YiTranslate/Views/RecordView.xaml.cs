@@ -1648,7 +1648,6 @@ namespace YiTranslate.Views
                 TransferingStkPanel.Visibility = Visibility.Visible;
                 ContentStkPanel.Visibility = Visibility.Hidden;
                 TrasferStkPanel.Visibility = Visibility.Hidden;
-                int currentIndex = FileListView.SelectedIndex;
                 fileItemModel = FileListView.SelectedItem as FolderItemModel;
                 if (fileItemModel != null)
                 {
