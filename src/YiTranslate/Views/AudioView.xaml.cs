@@ -188,7 +188,7 @@ namespace YiTranslate.Views
             _waveIn = new WaveInEvent
             {
                 DeviceNumber = _selectedDeviceNumber,
-                WaveFormat = new WaveFormat(AUDIO_SAMPLE_RATE, 1),
+                WaveFormat = new WaveFormat(AUDIO_SAMPLE_RATE, AUDIO_CHANNELS),
                 BufferMilliseconds = AUDIO_BUFFER_MS
             };
 
@@ -642,8 +642,7 @@ namespace YiTranslate.Views
                 order++;
                 len = len / 1024;
             }
-            string result = string.Format("{0:0.##} {1}", len, suffixes[order]);
-            return result;
+            return string.Format("{0:0.##} {1}", len, suffixes[order]);
         }
 
         private Models.FolderItemModel CreateFolderItem(string directoryPath)
@@ -798,8 +797,7 @@ namespace YiTranslate.Views
         /// <param name="e"></param>
         private void MicToggleBtn_Click(object sender, RoutedEventArgs e)
         {
-            bool flag = DeviceListView.Visibility == Visibility.Collapsed ? true : false;
-            if (flag)
+            if (DeviceListView.Visibility == Visibility.Collapsed)
             {
                 //展开
                 ExpandDeviceList();
@@ -891,14 +889,14 @@ namespace YiTranslate.Views
         #region 鼠标拖拽
         private void Window_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            this._pressedPosition = e.GetPosition((IInputElement)this);
+            this._pressedPosition = e.GetPosition(this);
         }
 
         private void Window_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             // A press only becomes a window drag after the pointer moves and while it is outside
             // the device, audio and stack areas that set mode 1.
-            if (Mouse.LeftButton == MouseButtonState.Pressed && this._pressedPosition != e.GetPosition((IInputElement)this) && this._windowDragMode == 0)
+            if (Mouse.LeftButton == MouseButtonState.Pressed && this._pressedPosition != e.GetPosition(this) && this._windowDragMode == 0)
             {
                 this._isDragMoved = true;
                 this.DragMove();
