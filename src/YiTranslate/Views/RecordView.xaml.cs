@@ -630,8 +630,8 @@ namespace YiTranslate.Views
                     {
                         totalMinutes += 1;
                     }
-                    int pricePer10Seconds = totalMinutes * 10;
-                    var transcribeView = new TranscribeView(_selectedAudioFilePath, pricePer10Seconds);
+                    int expendPoint = totalMinutes * 10;
+                    var transcribeView = new TranscribeView(_selectedAudioFilePath, expendPoint);
                     transcribeView.Owner = Application.Current.MainWindow;
                     transcribeView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     transcribeView.Show();
@@ -1832,8 +1832,7 @@ namespace YiTranslate.Views
                 #region 离线转码
                 // sherpa-onnx reads the model unpacked into _onnxPath just above, so this call
                 // must stay after the extraction and before the cleanup in finally.
-                string resultText = await sherpaTool.FileToSherpaAsync(filePath, asrCode, _onnxPath);
-                textResult = resultText;
+                textResult = await sherpaTool.FileToSherpaAsync(filePath, asrCode, _onnxPath);
                 #endregion
                 // The text panel is only filled while the language-pack panel is not shown and the
                 // transcribed item is still selected, so finishing does not overwrite another view.
@@ -1845,10 +1844,9 @@ namespace YiTranslate.Views
                     FileContentTextBlk.Text = textResult;
                 }
 
-                FolderItemModel selectedItem = fileItemModel;
-                if (selectedItem != null)
+                if (fileItemModel != null)
                 {
-                    selectedItem.TransferState = 1;
+                    fileItemModel.TransferState = 1;
                 }
 
                 if (!string.IsNullOrEmpty(textResult))
