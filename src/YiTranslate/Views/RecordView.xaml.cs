@@ -161,8 +161,6 @@ namespace YiTranslate.Views
                 _fileView.SortDescriptions.Clear();
                 _fileView.SortDescriptions.Add(new SortDescription("CreationTime", ListSortDirection.Descending));
                 FileListView.ItemsSource = _fileView;
-
-                bool isHasFile = _fileItems.Any();
             }
             catch (Exception ex)
             {
@@ -348,7 +346,6 @@ namespace YiTranslate.Views
                 {
                     int counter = 1;
                     string baseName = Path.GetFileNameWithoutExtension(fileItem.Name);
-                    string extension = Path.GetExtension(fileItem.Name);
 
                     string newName;
                     do
@@ -1102,7 +1099,6 @@ namespace YiTranslate.Views
                 {
                     int counter = 1;
                     string baseName = Path.GetFileNameWithoutExtension(itemToRestore.Name);
-                    string extension = Path.GetExtension(itemToRestore.Name);
 
                     string newName;
                     do
@@ -1546,7 +1542,6 @@ namespace YiTranslate.Views
                     // 300 × 1024 × 1024 = 314,572,800 bytes. Files larger than this are refused
                     // before any copy.
                     long maxFileSize = 300L * 1024 * 1024;
-                    double fileSizeMB = sourceFileInfo.Length / (1024.0 * 1024);
 
                     if (sourceFileInfo.Length > maxFileSize)
                     {
@@ -1591,7 +1586,6 @@ namespace YiTranslate.Views
                     Directory.CreateDirectory(targetFolderPath);
 
                     File.Copy(selectedFilePath, targetFilePath, true);
-                    WavInfoWithAudio wavInfo = new WavInfoWithAudio();
                     FolderItemModel fileItem = new FolderItemModel();
                     AudioInfo audioInfo = AudioMetadataHelper.GetAudioInfo(targetFilePath); 
                     fileItem.Name = audioInfo.Title;
