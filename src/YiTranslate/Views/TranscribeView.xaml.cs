@@ -55,11 +55,11 @@ namespace YiTranslate.Views
                 // here; a null selection or a non-numeric langId throws and lands in the catch.
                 if (transferType == 0)
                 {
-                    var language = LangCombox.SelectedValue.ToString();
+                    var langId = LangCombox.SelectedValue.ToString();
                     // The window is hidden before the long await so the user cannot interact with
                     // it, then closed in finally.
                     this.Visibility = Visibility.Collapsed;
-                    await App.mainWindow.recordView.OnlineTransferAsync(filePath, int.Parse(language));
+                    await App.mainWindow.recordView.OnlineTransferAsync(filePath, int.Parse(langId));
                     return;
                 }
                 // For offline mode, if the selected item is not an OfflineLanguageModel, nothing
@@ -178,23 +178,21 @@ namespace YiTranslate.Views
         {
             try
             {
-                JObject language = await webServices.GetOnlineLanguage(SettingLoadModel.ComboxLanguage);
+                JObject response = await webServices.GetOnlineLanguage(SettingLoadModel.ComboxLanguage);
 
                 // A null response or a missing "data" field gives an empty list rather than an
                 // error.
-                if (language?["data"] == null)
+                if (response?["data"] == null)
                 {
                     return new List<OnlineLanguageModel>();
                 }
                 // The cast throws if "data" is not an array; the catch then returns an empty list.
                 // Missing fields fall back to an empty id or a placeholder name.
-                var languageList = ((JArray)language["data"]).Select(item => new OnlineLanguageModel
+                return ((JArray)response["data"]).Select(item => new OnlineLanguageModel
                 {
                     langId = item["lang_id"]?.ToString() ?? string.Empty,
                     localeName = item["locale_name"]?.ToString() ?? "未知语言"
                 }).ToList();
-
-                return languageList;
             }
             catch (Exception ex)
             {
@@ -218,8 +216,7 @@ namespace YiTranslate.Views
             // 预加载在线语言列表
             if (onlineLanguageList.Count == 0)
             {
-                var language =await LoadOnlineLanguagesAsync();
-                onlineLanguageList= language;
+                onlineLanguageList = await LoadOnlineLanguagesAsync();
             }
             // 等待列表期间已切换到离线转写时，不覆盖离线列表
             if (transferType != 0) return;
