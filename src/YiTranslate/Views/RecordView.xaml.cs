@@ -161,8 +161,6 @@ namespace YiTranslate.Views
                 _fileView.SortDescriptions.Clear();
                 _fileView.SortDescriptions.Add(new SortDescription("CreationTime", ListSortDirection.Descending));
                 FileListView.ItemsSource = _fileView;
-
-                bool isHasFile = _fileItems.Any();
             }
             catch (Exception ex)
             {
@@ -348,7 +346,6 @@ namespace YiTranslate.Views
                 {
                     int counter = 1;
                     string baseName = Path.GetFileNameWithoutExtension(fileItem.Name);
-                    string extension = Path.GetExtension(fileItem.Name);
 
                     string newName;
                     do
@@ -630,8 +627,8 @@ namespace YiTranslate.Views
                     {
                         totalMinutes += 1;
                     }
-                    int pricePer10Seconds = totalMinutes * 10;
-                    var transcribeView = new TranscribeView(_selectedAudioFilePath, pricePer10Seconds);
+                    int expendPoint = totalMinutes * 10;
+                    var transcribeView = new TranscribeView(_selectedAudioFilePath, expendPoint);
                     transcribeView.Owner = Application.Current.MainWindow;
                     transcribeView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     transcribeView.Show();
@@ -1102,7 +1099,6 @@ namespace YiTranslate.Views
                 {
                     int counter = 1;
                     string baseName = Path.GetFileNameWithoutExtension(itemToRestore.Name);
-                    string extension = Path.GetExtension(itemToRestore.Name);
 
                     string newName;
                     do
@@ -1546,7 +1542,6 @@ namespace YiTranslate.Views
                     // 300 × 1024 × 1024 = 314,572,800 bytes. Files larger than this are refused
                     // before any copy.
                     long maxFileSize = 300L * 1024 * 1024;
-                    double fileSizeMB = sourceFileInfo.Length / (1024.0 * 1024);
 
                     if (sourceFileInfo.Length > maxFileSize)
                     {
@@ -1591,7 +1586,6 @@ namespace YiTranslate.Views
                     Directory.CreateDirectory(targetFolderPath);
 
                     File.Copy(selectedFilePath, targetFilePath, true);
-                    WavInfoWithAudio wavInfo = new WavInfoWithAudio();
                     FolderItemModel fileItem = new FolderItemModel();
                     AudioInfo audioInfo = AudioMetadataHelper.GetAudioInfo(targetFilePath); 
                     fileItem.Name = audioInfo.Title;
@@ -1832,8 +1826,7 @@ namespace YiTranslate.Views
                 #region 离线转码
                 // sherpa-onnx reads the model unpacked into _onnxPath just above, so this call
                 // must stay after the extraction and before the cleanup in finally.
-                string resultText = await sherpaTool.FileToSherpaAsync(filePath, asrCode, _onnxPath);
-                textResult = resultText;
+                textResult = await sherpaTool.FileToSherpaAsync(filePath, asrCode, _onnxPath);
                 #endregion
                 // The text panel is only filled while the language-pack panel is not shown and the
                 // transcribed item is still selected, so finishing does not overwrite another view.
@@ -1845,10 +1838,9 @@ namespace YiTranslate.Views
                     FileContentTextBlk.Text = textResult;
                 }
 
-                FolderItemModel selectedItem = fileItemModel;
-                if (selectedItem != null)
+                if (fileItemModel != null)
                 {
-                    selectedItem.TransferState = 1;
+                    fileItemModel.TransferState = 1;
                 }
 
                 if (!string.IsNullOrEmpty(textResult))
