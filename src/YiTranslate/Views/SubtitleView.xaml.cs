@@ -1,5 +1,3 @@
-#region YiTranslate/Views/SubtitleView.xaml.cs
-
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -788,4 +786,3 @@ namespace YiTranslate.Views
     }
 
 }
-#endregion
