@@ -448,7 +448,6 @@ namespace YiTranslate.Views
             bool? dialogResult = dialogView.ShowDialog();
             if (dialogResult == true)
             {
-                string status = dialogView.InputValue;
                 ClearTecord();
             }
 
@@ -602,7 +601,7 @@ namespace YiTranslate.Views
         private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
             // 获取TextBox的新文本
-            string filterText = ((TextBox)SearchBox).Text.ToLower();
+            string filterText = SearchBox.Text.ToLower();
 
             // 设置过滤条件
             _collectionView.Filter = item =>

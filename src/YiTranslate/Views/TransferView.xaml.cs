@@ -893,7 +893,7 @@ namespace YiTranslate.Views
         private void FunctionRtn_Checked(object sender, RoutedEventArgs e)
         {
             // Only the checked transition of the sender is handled. Other tabs are ignored.
-            if ((bool)((System.Windows.Controls.RadioButton)sender).IsChecked == true)
+            if (((System.Windows.Controls.RadioButton)sender).IsChecked == true)
             {
                 if (sender == FunctionRtn)
                 {
@@ -906,7 +906,7 @@ namespace YiTranslate.Views
 
         private void ModeRtn_Checked(object sender, RoutedEventArgs e)
         {
-            if ((bool)((System.Windows.Controls.RadioButton)sender).IsChecked == true)
+            if (((System.Windows.Controls.RadioButton)sender).IsChecked == true)
             {
                 if (sender == ModeRtn)
                 {
@@ -955,7 +955,7 @@ namespace YiTranslate.Views
 
         private void InputRadBtn_Checked(object sender, RoutedEventArgs e)
         {
-            if ((bool)((System.Windows.Controls.RadioButton)sender).IsChecked == true)
+            if (((System.Windows.Controls.RadioButton)sender).IsChecked == true)
             {
                 RadioButtonChecked(sender);
             }
@@ -963,7 +963,7 @@ namespace YiTranslate.Views
 
         private void ocrRadBtn_Checked(object sender, RoutedEventArgs e)
         {
-            if ((bool)((System.Windows.Controls.RadioButton)sender).IsChecked == true)
+            if (((System.Windows.Controls.RadioButton)sender).IsChecked == true)
             {
                 RadioButtonChecked(sender);
             }
@@ -971,7 +971,7 @@ namespace YiTranslate.Views
 
         private void meetRadBtn_Checked(object sender, RoutedEventArgs e)
         {
-            if ((bool)((System.Windows.Controls.RadioButton)sender).IsChecked == true)
+            if (((System.Windows.Controls.RadioButton)sender).IsChecked == true)
             {
                 RadioButtonChecked(sender);
             }
@@ -979,7 +979,7 @@ namespace YiTranslate.Views
 
         private void subtitleRadbtn_Checked(object sender, RoutedEventArgs e)
         {
-            if ((bool)((System.Windows.Controls.RadioButton)sender).IsChecked == true)
+            if (((System.Windows.Controls.RadioButton)sender).IsChecked == true)
             {
                 RadioButtonChecked(sender);
             }
@@ -991,7 +991,6 @@ namespace YiTranslate.Views
         /// <param name="Rtn"></param>
         private void RadioButtonChecked(object Rtn)
         {
-            var RadioALL = (System.Windows.Controls.RadioButton)Rtn;
             EqCanvas.Visibility = Visibility.Collapsed;
             //语音
             if (Rtn == InputRadBtn)
@@ -1095,8 +1094,7 @@ namespace YiTranslate.Views
 
         private string RemoveSpacesAndSymbols(string input)
         {
-            var RemoveText = new string(input.Where(char.IsLetterOrDigit).ToArray());
-            return RemoveText;
+            return new string(input.Where(char.IsLetterOrDigit).ToArray());
         }
 
         private void inputLab_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
