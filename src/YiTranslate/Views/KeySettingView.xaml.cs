@@ -24,7 +24,7 @@ namespace YiTranslate.Views
         }
 
         // 使用方法组而非 lambda
-        private static void OnSelectedItemChangedAsync(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // Runs only when SelectedKeyItem gets a value different from the last one, so setting
             // the same string twice does not refresh the labels or the side-button list.
@@ -62,7 +62,7 @@ namespace YiTranslate.Views
                 "SelectedKeyItem",
                 typeof(string),
                 typeof(KeySettingView),
-                new PropertyMetadata("", OnSelectedItemChangedAsync)); // ★ 方法组，非 lambda
+                new PropertyMetadata("", OnSelectedItemChanged)); // ★ 方法组，非 lambda
 
 
         //  快捷设置
