@@ -86,8 +86,8 @@ namespace YiTranslate.Views
                 if (joinGroupStatus == "1")
                 {
                     // One pass of the loop: send one request, wait 2500 ms, then check the flag.
-                    int timeoutDelay = 1;
-                    for (int i = 0; i < timeoutDelay; i++)//发送请求，判断是否响应
+                    int requestCount = 1;
+                    for (int i = 0; i < requestCount; i++)//发送请求，判断是否响应
                     {
                         await App.touchSocket.SendMessageAsync("request_add", devCode.Text);
                         // Stored so the socket side can match an incoming response to this device

@@ -126,12 +126,12 @@ namespace YiTranslate.Views
             string codeNumber = CodeTextBlk.Text;
             // Runs as async void, so an exception from the request or the JSON is not caught by
             // the caller.
-            JObject loginToken = await webServices.PhoneNumLogin(phoneNumber, codeNumber);
-            if (loginToken != null)
+            JObject loginReply = await webServices.PhoneNumLogin(phoneNumber, codeNumber);
+            if (loginReply != null)
             {
-                if (loginToken["errCode"].ToString() == "0")
+                if (loginReply["errCode"].ToString() == "0")
                 {
-                    JToken dataItem = loginToken["data"];
+                    JToken dataItem = loginReply["data"];
                     // errCode "0" with no token ends silently, with no dialog and no login.
                     if (dataItem.SelectToken("token") != null)
                     {
@@ -174,15 +174,15 @@ namespace YiTranslate.Views
             {
                 try
                 {
-                    var jsonJob = await webServices.GetQRCodeState(QRCode);
+                    var stateReply = await webServices.GetQRCodeState(QRCode);
                     await Task.Delay(800);
                     // A refresh has replaced this code, so its states no longer belong on screen.
                     if (QRCode != qrCode) break;
-                    if (jsonJob != null)
+                    if (stateReply != null)
                     {
-                        if (jsonJob["data"]?.SelectToken("qrCodeState") != null)
+                        if (stateReply["data"]?.SelectToken("qrCodeState") != null)
                         {
-                            string state = jsonJob["data"]["qrCodeState"]?.ToString();
+                            string state = stateReply["data"]["qrCodeState"]?.ToString();
 
                             switch (state)
                             {
@@ -191,7 +191,7 @@ namespace YiTranslate.Views
                                     Console.WriteLine("状态为OK");
                                     // Without a token from this exchange the used code is shown as
                                     // invalid, so the user can refresh it, and no login happens.
-                                    var jsonObject = await webServices.GetLoginToken(jsonJob["data"]["appLoginVo"]["accessToken"]?.ToString());
+                                    var jsonObject = await webServices.GetLoginToken(stateReply["data"]["appLoginVo"]["accessToken"]?.ToString());
                                     string token = jsonObject?.SelectToken("data.token")?.ToString();
                                     shouldContinue = false;
                                     if (string.IsNullOrEmpty(token))

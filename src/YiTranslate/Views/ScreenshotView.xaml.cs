@@ -100,9 +100,9 @@ namespace YiTranslate.Views
         private async void To_Tran_Click(object sender, RoutedEventArgs e)
         {
             var source = fromLan.SelectedValue as TranslateModel;
-            var ob = toLan.SelectedValue as TranslateModel;
-            if (source == null || ob == null) return;
-            TranBlk.Text = await TranslateFactory.Translation(OriginalBlk.Text, source.nameMark, ob.nameMark);
+            var target = toLan.SelectedValue as TranslateModel;
+            if (source == null || target == null) return;
+            TranBlk.Text = await TranslateFactory.Translation(OriginalBlk.Text, source.nameMark, target.nameMark);
         }
 
         /// <summary>
@@ -202,12 +202,12 @@ namespace YiTranslate.Views
 
             // 获取选择的语言
             var source = fromLan.SelectedValue as TranslateModel;
-            var ob = toLan.SelectedValue as TranslateModel;
+            var target = toLan.SelectedValue as TranslateModel;
             // Either list may have no selection before SetDictationSpeech has bound it, in which
             // case no request is made.
-            if (source == null || ob == null) return;
+            if (source == null || target == null) return;
 
-            TranBlk.Text = await TranslateFactory.Translation(OriginalBlk.Text, source.nameMark, ob.nameMark);
+            TranBlk.Text = await TranslateFactory.Translation(OriginalBlk.Text, source.nameMark, target.nameMark);
         }
 
         /// <summary>

@@ -693,8 +693,8 @@ namespace YiTranslate.Views
             }
             catch (Exception ex)
             {
-                ErrorView dialogView = new ErrorView("An error occurred when opening the file.: " + ex.Message);
-                dialogView.ShowDialog();
+                ErrorView errorView = new ErrorView("An error occurred when opening the file.: " + ex.Message);
+                errorView.ShowDialog();
             }
         }
 
@@ -742,20 +742,20 @@ namespace YiTranslate.Views
                 // The language name is cut at the first full-width '（'. For example, "中文（简体）"
                 // becomes "中文". When there is no such character, the whole name is kept. Three
                 // spaces on each side pad the button text.
-                string[] mOtOriginalBtn = TouchSocket.SearchLanguage(TouchSocket.FindLanguageReco(CurrentLangF)).Split(new char[] { '（' });
-                this.OttOriginalBtn.Content = "   " + mOtOriginalBtn[0] + "   ";
+                string[] nameParts = TouchSocket.SearchLanguage(TouchSocket.FindLanguageReco(CurrentLangF)).Split(new char[] { '（' });
+                this.OttOriginalBtn.Content = "   " + nameParts[0] + "   ";
             }
 
             if (!string.IsNullOrEmpty(CurrentLangT))
             {
-                string[] mOtTranslationBtn1 = TouchSocket.SearchLanguage(TouchSocket.FindLanguageReco(CurrentLangT)).Split(new char[] { '（' });
-                this.OttTranslationBtn1.Content = "   " + mOtTranslationBtn1[0] + "   ";
+                string[] nameParts = TouchSocket.SearchLanguage(TouchSocket.FindLanguageReco(CurrentLangT)).Split(new char[] { '（' });
+                this.OttTranslationBtn1.Content = "   " + nameParts[0] + "   ";
             }
 
             if (!string.IsNullOrEmpty(CurrentLangT1))
             {
-                string[] mOttTranslationBtn2 = TouchSocket.SearchLanguage(TouchSocket.FindLanguageReco(CurrentLangT1)).Split(new char[] { '（' });
-                this.OttTranslationBtn2.Content = "   " + mOttTranslationBtn2[0] + "   ";
+                string[] nameParts = TouchSocket.SearchLanguage(TouchSocket.FindLanguageReco(CurrentLangT1)).Split(new char[] { '（' });
+                this.OttTranslationBtn2.Content = "   " + nameParts[0] + "   ";
             }
         }
         public void ResetLanguageState()

@@ -322,13 +322,13 @@ namespace YiTranslate.Views
         {
             try
             {
-                var SpeechAPI = await webServices.GetLangParamAsync(SettingLoadModel.Language);
+                var langParams = await webServices.GetLangParamAsync(SettingLoadModel.Language);
 
                 List<TranslateModel> langList = new List<TranslateModel>();
 
                 // The response must have "data" as an array of objects, each with "name" and
                 // "nameMark". A missing key throws and ends up in the error dialog.
-                foreach (JObject jsobject in SpeechAPI["data"])
+                foreach (JObject jsobject in langParams["data"])
                 {
                     TranslateModel model = new TranslateModel();
                     model.name = jsobject["name"].ToString();
@@ -447,9 +447,9 @@ namespace YiTranslate.Views
                 }
                 Console.WriteLine("3、连接方法执行完毕");
             }
-            catch (Exception s)
+            catch (Exception ex)
             {
-                MyConsole.WriteLine(s.Message);
+                MyConsole.WriteLine(ex.Message);
                 connBtn.IsEnabled = false;
                 connBorder.Visibility = Visibility.Collapsed;
                 failConnBorder.Visibility = Visibility.Visible;
@@ -522,9 +522,9 @@ namespace YiTranslate.Views
                 await touchSocket.SendMessageAsync("quit", devCode.Text);
                 await touchSocket.SendMessageAsync("quit", devCode.Text);
             }
-            catch (Exception s)
+            catch (Exception ex)
             {
-                ErrorView errorView = new ErrorView(s.Message);
+                ErrorView errorView = new ErrorView(ex.Message);
                 errorView.ShowDialog();
             }
             finally
