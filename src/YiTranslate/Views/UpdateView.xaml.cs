@@ -19,7 +19,7 @@ namespace YiTranslate.Views
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            btn.Visibility = Visibility.Collapsed;
+            downloadBtn.Visibility = Visibility.Collapsed;
             progressBar.Visibility = Visibility.Visible;
         }
 
