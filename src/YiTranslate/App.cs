@@ -562,7 +562,7 @@ namespace YiTranslate
                 Id = device.ID,
                 Name = device.FriendlyName,
                 State = device.State,
-                Volume = (float?)(device.AudioEndpointVolume?.MasterVolumeLevelScalar * 100) ?? 0,
+                Volume = (device.AudioEndpointVolume?.MasterVolumeLevelScalar * 100) ?? 0,
                 IsMuted = device.AudioEndpointVolume?.Mute ?? false,
                 DataFlow = device.DataFlow,
                 Channels = device.AudioClient?.MixFormat?.Channels ?? 0,

@@ -40,8 +40,7 @@ namespace YiTranslate
             // The token is stored and saved before the user info request is awaited.
             App.LoginToken = loginToken;
             SettingLoad.SettingSave();
-            JObject result = await webServices.GetUsetInfoAsync();
-            JObject userInfo = result;
+            JObject userInfo = await webServices.GetUsetInfoAsync();
             // A response without data or data.user_id throws here, before any UI is touched.
             SettingLoadModel.UserId = userInfo["data"]["user_id"].ToString();
             // The text boxes and window belong to the UI thread, so the updates go through the

@@ -14,7 +14,7 @@ namespace YiTranslate
             {
                 if (current is T dependencyObject)
                 {
-                    return (T)dependencyObject;
+                    return dependencyObject;
                 }
                 current = VisualTreeHelper.GetParent(current);
             }

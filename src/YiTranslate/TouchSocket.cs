@@ -154,8 +154,7 @@ namespace YiTranslate
                 switch (e.DataFrame.Opcode)
                 {
                     case WSDataType.Text:
-                        var str = e.DataFrame.ToText();
-                        MessageHandleAsync(str);
+                        MessageHandleAsync(e.DataFrame.ToText());
                         break;
                     case WSDataType.Continuation:
                         break;
