@@ -125,7 +125,6 @@ public partial class MainWindow : Window
                 App.touchSocketConnStatus = false;
             }
 
-            WebServices webServices = new WebServices();
             AppUpdate appUpdate = new AppUpdate();
             appUpdate.Update();
             notifyIcon = new NotifyIcon();
@@ -532,7 +531,6 @@ public partial class MainWindow : Window
     /// </summary>
     private void RadioButtonChecked(object sender)
     {
-        RadioButton radioButton = (RadioButton)sender;
         if (sender == InputRadBtn)
         {
             Mode = 0;

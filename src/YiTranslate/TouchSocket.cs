@@ -191,7 +191,6 @@ namespace YiTranslate
                     Console.WriteLine("错误：WebSocket客户端未初始化或未连接");
                     return;
                 }
-                string appName = App.AppNameType.ToString();
                 var data = new Data()
                 {
                     device = "computer",
@@ -317,8 +316,6 @@ namespace YiTranslate
                 {
                     string originaStr = "", tranStr1 = "", tranStr2 = "";
                     OutPutBool = true;
-                    if (SettingLoadModel.langRecoJson == null)
-                        Array.Empty<LanguageRecoModel>();
                     if (json.SelectToken("text_f") != null)
                     {
                         await Task.Delay(200);
