@@ -35,7 +35,7 @@ namespace YiTranslate
         public static int EqType = 0;
         public static bool OutPutBool;
         public static bool AutoInput = true;
-        private static int i = 0;
+        private static int messageCount = 0;
         public static bool CanConn;    //允许加入远程
         public static bool AllowAddBool = false;
         //获取系统屏幕缩放倍率
@@ -235,7 +235,7 @@ namespace YiTranslate
             {
                 if (message != "")
                 {
-                    Console.WriteLine("第" + (++i).ToString() + "条信息:" + message);
+                    Console.WriteLine("第" + (++messageCount).ToString() + "条信息:" + message);
                     //接收websocket数据
                     JObject msgObject = JObject.Parse(message, JsonSetting);
                     if (!msgObject.ContainsKey("errCode") || msgObject["errCode"].ToString() != "0" || msgObject["type"].ToString() != "message") return;
@@ -297,9 +297,9 @@ namespace YiTranslate
                         {
                             string lang_f = json.SelectToken("lang_f")?.ToString() ?? "";
                             string inputLangStr = SearchLanguage(FindLanguageReco(lang_f));
-                            string[] langstr = inputLangStr.Split('（');
+                            string[] inputLangParts = inputLangStr.Split('（');
                             System.Windows.Application.Current.Dispatcher.Invoke(() => {
-                                view.officeView.fromText.Text = langstr[0];
+                                view.officeView.fromText.Text = inputLangParts[0];
                             });
                             OfficeView.fromLan.xnCode = lang_f;
                         }
@@ -327,10 +327,10 @@ namespace YiTranslate
                             WriteLangDebug($"原文语言名未解析 langCode=\"{lang_f}\" 当前langRecoJson.Count={SettingLoadModel.langRecoJson?.Length ?? -1}");
                             inputLangStr = "未知语言";
                         }
-                        string[] langstr2 = inputLangStr.Split('（');
+                        string[] inputLangParts = inputLangStr.Split('（');
                         System.Windows.Application.Current.Dispatcher.Invoke(() => {
                             view.subtitleView.CurrentLangF = lang_f;
-                            view.subtitleView.OttOriginalBtn.Content = "   " + langstr2[0] + "   ";
+                            view.subtitleView.OttOriginalBtn.Content = "   " + inputLangParts[0] + "   ";
                             view.subtitleView.OttOriginalTextBox.AppendText(originaStr);
                             view.subtitleView.OttOriginalTextBox.Select(view.subtitleView.OttOriginalTextBox.Text.Length, 0);
                             view.subtitleView.OttOriginalTextBox.ScrollToEnd();
@@ -347,10 +347,10 @@ namespace YiTranslate
                             WriteLangDebug($"译文1语言名未解析 langCode=\"{lang_t}\" 当前langRecoJson.Count={SettingLoadModel.langRecoJson?.Length ?? -1}");
                             tranLangStr1 = "未知语言";
                         }
-                        string[] langstr3 = tranLangStr1.Split('（');
+                        string[] tranLangParts1 = tranLangStr1.Split('（');
                         System.Windows.Application.Current.Dispatcher.Invoke(() => {
                             view.subtitleView.CurrentLangT = lang_t;
-                            view.subtitleView.OttTranslationBtn1.Content = "   " + langstr3[0] + "   ";
+                            view.subtitleView.OttTranslationBtn1.Content = "   " + tranLangParts1[0] + "   ";
                             view.subtitleView.OttTranslationTextBox1.AppendText(tranStr1);
                             view.subtitleView.OttTranslationTextBox1.Select(view.subtitleView.OttTranslationTextBox1.Text.Length, 0);
                             view.subtitleView.OttTranslationTextBox1.ScrollToEnd();
@@ -368,10 +368,10 @@ namespace YiTranslate
                             WriteLangDebug($"译文2语言名未解析 langCode=\"{lang_t1}\" 当前langRecoJson.Count={SettingLoadModel.langRecoJson?.Length ?? -1}");
                             tranLangStr2 = "未知语言";
                         }
-                        string[] langstr4 = tranLangStr2.Split('（');
+                        string[] tranLangParts2 = tranLangStr2.Split('（');
                         System.Windows.Application.Current.Dispatcher.Invoke(() => {
                             view.subtitleView.CurrentLangT1 = lang_t1;
-                            view.subtitleView.OttTranslationBtn2.Content = "   " + langstr4[0] + "   ";
+                            view.subtitleView.OttTranslationBtn2.Content = "   " + tranLangParts2[0] + "   ";
                             view.subtitleView.OttTranslationTextBox2.AppendText(tranStr2);
                             view.subtitleView.OttTranslationTextBox2.Select(view.subtitleView.OttTranslationTextBox2.Text.Length, 0);
                             view.subtitleView.OttTranslationTextBox2.ScrollToEnd();
@@ -794,9 +794,9 @@ namespace YiTranslate
         {
             try
             {
-                var td = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                var dp = Path.Combine(td, "lang_debug_log.txt");
-                File.AppendAllText(dp, $"[{DateTime.Now:HH:mm:ss}] {msg}\n");
+                var documentsDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                var logPath = Path.Combine(documentsDir, "lang_debug_log.txt");
+                File.AppendAllText(logPath, $"[{DateTime.Now:HH:mm:ss}] {msg}\n");
             }
             catch { }
         }
@@ -854,8 +854,8 @@ namespace YiTranslate
                 if (!string.IsNullOrEmpty(txtPath))
                 {
                     string jsonStr = File.ReadAllText(txtPath);
-                    var sw = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
-                    SettingLoadModel.langRecoJson = System.Text.Json.JsonSerializer.Deserialize<LanguageRecoModel[]>(jsonStr, sw)
+                    var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+                    SettingLoadModel.langRecoJson = System.Text.Json.JsonSerializer.Deserialize<LanguageRecoModel[]>(jsonStr, options)
                                                  ?? Array.Empty<LanguageRecoModel>();
                 }
                 else
@@ -877,7 +877,7 @@ namespace YiTranslate
         internal static LanguageRecoModel FindLanguageReco(string langCode)
         {
             EnsureLangRecoLoaded();
-            var arr = SettingLoadModel.langRecoJson ?? Array.Empty<LanguageRecoModel>();
+            var languages = SettingLoadModel.langRecoJson ?? Array.Empty<LanguageRecoModel>();
             if (string.IsNullOrEmpty(langCode))
                 return null;
             langCode = langCode.Trim();
@@ -900,7 +900,7 @@ namespace YiTranslate
             };
             foreach (var field in fields)
             {
-                result = arr.FirstOrDefault(item => !string.IsNullOrEmpty(field(item))
+                result = languages.FirstOrDefault(item => !string.IsNullOrEmpty(field(item))
                     && string.Equals(field(item), langCode, StringComparison.OrdinalIgnoreCase));
                 if (result != null)
                 {
@@ -908,7 +908,7 @@ namespace YiTranslate
                 }
             }
             // 兜底：语言代码前半部分匹配（如 zh-xx -> zh）
-            result = arr.FirstOrDefault(item => !string.IsNullOrEmpty(item.garriraCode)
+            result = languages.FirstOrDefault(item => !string.IsNullOrEmpty(item.garriraCode)
                 && (langCode.StartsWith(item.garriraCode + "-", StringComparison.OrdinalIgnoreCase)
                     || item.garriraCode.StartsWith(langCode + "-", StringComparison.OrdinalIgnoreCase)));
             if (result == null && !string.IsNullOrEmpty(langCode))
