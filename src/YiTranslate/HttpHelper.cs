@@ -33,7 +33,7 @@ namespace YiTranslate
         /// <summary>
         /// 翻译请求 (the caller adds its own 15 s limit)
         /// </summary>
-        public static Task<string> DoHttpPostAsync1(string url, string jsonBody)
+        public static Task<string> DoTranslatePostAsync(string url, string jsonBody)
         {
             return DoHttpPostAsync(url, jsonBody, null);
         }

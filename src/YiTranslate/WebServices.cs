@@ -170,14 +170,14 @@ namespace YiTranslate
                     // the first that answers gives the translation.
                     try
                     {
-                        string appkey = url + "/text?app_key=YOUR_APP_KEY";
+                        string requestUrl = url + "/text?app_key=YOUR_APP_KEY";
                         TouchSocket.WriteLangDebug($"ToTranslateAsync 请求: url={url} soure={soure} traget={traget} textLen={text?.Length ?? 0}");
                         string json = JsonConvert.SerializeObject(
                             new ToTranModel { text = text, source = soure, target = traget }
                         );
                         TouchSocket.WriteLangDebug("ToTranslateAsync body=" + json);
                         // 15s 超时保护
-                        var httpTask = HttpHelper.DoHttpPostAsync1(appkey, json);
+                        var httpTask = HttpHelper.DoTranslatePostAsync(requestUrl, json);
                         var timeoutTask = Task.Delay(15000);
                         string httppost;
                         if (await Task.WhenAny(httpTask, timeoutTask) == httpTask)
@@ -374,7 +374,7 @@ namespace YiTranslate
         /// <returns></returns>
         public async Task<JObject> GetLoginToken(string accessToken)
         {
-            string r = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/member/sign";
+            string url = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/member/sign";
             
             
             Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -382,7 +382,7 @@ namespace YiTranslate
             loginWeb.account = accessToken;
             loginWeb.sign_type = "scan";
             string jsonstr = Newtonsoft.Json.JsonConvert.SerializeObject(loginWeb);
-            string html = await HttpHelper.DoHttpPostAsync(r, jsonstr, headers);
+            string html = await HttpHelper.DoHttpPostAsync(url, jsonstr, headers);
 
             return JObject.Parse(html);
         }
@@ -436,14 +436,14 @@ namespace YiTranslate
         public async Task<JObject> PhoneNumLogin(string phoneNum, string code)
         {
             string html = string.Empty;
-            string r = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/member/sign";
+            string url = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/member/sign";
             LoginWebModel loginModel = new LoginWebModel();
             loginModel.account = phoneNum;
             loginModel.password = "";
             loginModel.code = code;
             loginModel.sign_type = "phone";
             string jsonstr = Newtonsoft.Json.JsonConvert.SerializeObject(loginModel);
-            html = await HttpHelper.DoHttpPostAsync(r, jsonstr);
+            html = await HttpHelper.DoHttpPostAsync(url, jsonstr);
 
             return JObject.Parse(html);
 
@@ -456,10 +456,10 @@ namespace YiTranslate
         public async Task<JObject> GetPhoneNumLoginCode(string phoneNum)
         {
             string html = string.Empty;
-            string r = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/member/sign/sms";
+            string url = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/member/sign/sms";
 
             string jsonstr = Newtonsoft.Json.JsonConvert.SerializeObject(new { account = phoneNum });
-            html = await HttpHelper.DoHttpPostAsync(r, jsonstr);
+            html = await HttpHelper.DoHttpPostAsync(url, jsonstr);
 
 
             return JObject.Parse(html);
@@ -571,8 +571,8 @@ namespace YiTranslate
                 Dictionary<string, string> headers = new Dictionary<string, string>();
                 headers.Add("Accept-Lang", language.Split('-')[0]);
                 headers.Add("X-2FA-Code", App.LoginToken);
-                string url1 = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/lang/list";
-                html = await HttpHelper.Http_GetAsync(url1, headers, "Text/html;charset=UTF-8");
+                string url = System.Configuration.ConfigurationManager.AppSettings["MeetUrl"] + "/recording/lang/list";
+                html = await HttpHelper.Http_GetAsync(url, headers, "Text/html;charset=UTF-8");
 
                 // 首先检查响应是否为空
                 if (string.IsNullOrEmpty(html))
