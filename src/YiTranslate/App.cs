@@ -444,11 +444,11 @@ namespace YiTranslate
         [DllImport("User32.dll")]
         private static extern bool SetForegroundWindow(IntPtr hWnd);
 
-        private const int SW_SHOWNOMAL = 1;
+        private const int SW_SHOWNORMAL = 1;
 
         private static void HandleRunningInstance(Process instance)
         {
-            ShowWindowAsync(instance.MainWindowHandle, SW_SHOWNOMAL);
+            ShowWindowAsync(instance.MainWindowHandle, SW_SHOWNORMAL);
             SetForegroundWindow(instance.MainWindowHandle);
         }
 
@@ -562,7 +562,7 @@ namespace YiTranslate
                 Id = device.ID,
                 Name = device.FriendlyName,
                 State = device.State,
-                Volume = (float?)(device.AudioEndpointVolume?.MasterVolumeLevelScalar * 100) ?? 0,
+                Volume = (device.AudioEndpointVolume?.MasterVolumeLevelScalar * 100) ?? 0,
                 IsMuted = device.AudioEndpointVolume?.Mute ?? false,
                 DataFlow = device.DataFlow,
                 Channels = device.AudioClient?.MixFormat?.Channels ?? 0,
