@@ -35,9 +35,9 @@ namespace YiTranslate.Models
         public string SizeText { get; set; }
 
         /// <summary>
-        /// 0 means transcription has finished, 1 means it is still running.
+        /// 0 means not transcribed yet, 1 means transcribed, 2 means transcription is running.
         /// </summary>
-        public int TransferState { get; set; } = 0;//转写状态，0为转写成功，1为转写中
+        public int TransferState { get; set; } = 0;//转写状态，0为未转写，1为转写成功，2为转写中
         public string IconPath { get; set; }
     }
 }
